@@ -1,0 +1,8 @@
+using System.Diagnostics.Tracing;
+
+namespace SyraRex
+{
+    public class LogComponent : LogEventSource
+    {
+    }
+}

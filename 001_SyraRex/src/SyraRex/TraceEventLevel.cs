@@ -1,0 +1,12 @@
+namespace SyraRex
+{
+    public enum TraceEventLevel
+    {
+        Always = 0,
+        Critical,
+        Error,
+        Warning,
+        Informational,
+        Verbose
+    }
+}

@@ -1,0 +1,32 @@
+namespace GateManagerManaged
+{
+    internal static class FeatureGateIDs
+    {
+        // JAWS
+        public const string J_PictureSmartAI_ID = "JAWS.PictureSmartAI";
+        public const string J_PictureSmartChat_ID = "JAWS.PictureSmartChat";
+        public const string J_PictureSmartGeminiChat_ID = "JAWS.PictureSmartGeminiChat";
+
+        // ZoomText
+        public const string Z_UiaEdgeWebView2_ID = "ZoomText.UiaEdgeWebView2";
+        public const string Z_JLSDirect_ID = "ZoomText.JLSDirect";
+        public const string Z_MagEng26_1_ID = "ZoomText.MagEngine26";
+        public const string Z_MagEng26_ID = "ZoomText.MagEng26";
+        public const string Z_PhotoTracking_ID = "ZoomText.PhotoTracking";
+
+        // Localization IDs
+        public const string LocalizedTitle_ID = "FeatureGateDialog_Title";
+        public const string LocalizedRestartPromptTitle_Id = "FeatureGateDialog_RestartPromptTitle";
+        public const string LocalizedDescription_ID = "FeatureGateDialog_Description";
+        public const string LocalizedDescriptionNoFeedback_ID = "FeatureGateDialog_DescriptionNoFeedback";
+        public const string LocalizedEmptyWarning_ID = "FeatureGateDialog_EmptyWarning";
+        public const string LocalizedSendFeedbackButton_ID = "SendFeedbackButton";
+        public const string LocalizedDisableAllButton_ID = "DisableAllButton";
+        public const string LocalizedOkButton_ID = "OkButton";
+        public const string LocalizedCancelButton_ID = "CancelButton";
+
+        public const string LocalizedRestartRequired_ID = "RestartRequiredDialog_Message";
+        public const string LocalizedRestartNow_ID = "RestartRequiredDialog_RestartNow";
+        public const string LocalizedRestartLater_ID = "RestartRequiredDialog_RestartLater";
+    }
+}

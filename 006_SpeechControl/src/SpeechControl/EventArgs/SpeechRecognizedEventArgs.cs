@@ -1,0 +1,12 @@
+namespace SpeechControl.EventArgs;
+
+/// <summary>
+/// Provides the recognized text for the full Speech recognition that has completed.
+/// </summary>
+public class SpeechRecognizedEventArgs : System.EventArgs
+{
+    /// <summary>
+    /// The full recognized text string.
+    /// </summary>
+    public string RecognizedText { get; set; }
+}

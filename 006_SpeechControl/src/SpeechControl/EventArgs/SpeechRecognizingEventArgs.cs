@@ -1,0 +1,12 @@
+namespace SpeechControl.EventArgs;
+
+/// <summary>
+/// Provides the recognized text for the partial Speech recognition that has occurred.
+/// </summary>
+public class SpeechRecognizingEventArgs : System.EventArgs
+{
+    /// <summary>
+    /// The partial/non-final recognized text string.
+    /// </summary>
+    public string RecognizedText { get; set; }
+}

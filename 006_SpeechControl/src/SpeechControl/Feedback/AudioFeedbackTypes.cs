@@ -1,0 +1,12 @@
+namespace SpeechControl.Feedback
+{
+    enum AudioFeedbackTypes
+    {
+        RecognitionStart,
+        RecognitionStop,
+        RecognitionFailed,
+        NoSpeechDetected,
+        Processing,
+        ClientCallbackError
+    }
+}

@@ -1,0 +1,9 @@
+namespace GetVoices.Views
+{
+    public enum SimpleDialogStyle
+    {
+        OK,
+        OKCancel,
+        YesNo
+    }
+}

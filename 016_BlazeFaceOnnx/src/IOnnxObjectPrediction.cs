@@ -1,0 +1,5 @@
+namespace BlazeFaceOnnx;
+
+public interface IOnnxObjectPrediction {
+  float[] finalSelections { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace BlazeFaceOnnx;
+
+public struct ImageSettings {
+  public const int imageHeight = 128;
+  public const int imageWidth = 128;
+}

@@ -1,0 +1,7 @@
+using SyraRex;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace UserAccountsUI
+{
+}

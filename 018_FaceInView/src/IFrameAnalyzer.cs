@@ -1,0 +1,8 @@
+using System.Drawing;
+
+namespace FaceInView;
+
+public interface IFrameAnalyzer
+{
+    int GetBrightness(Bitmap bitmap);
+}

@@ -1,0 +1,50 @@
+using System.Collections.Generic;
+using AceTextEngine;
+
+namespace WelteRen
+{
+
+  public class CommonControlProperties
+  {
+    public bool IsFocused { get; set; }
+    public bool IsDisabled { get; set; }
+    public List<string> shortcutKeys { get; set; } = new List<string>();
+
+    override public string ToString()
+    {
+      string val = "CommonControlProperties {\n";
+      val += "IsFocused: "+MemberString(IsFocused)+"\n";
+      val += "IsDisabled: "+MemberString(IsDisabled)+"\n";
+      val += "shortcutKeys: "+MemberString(shortcutKeys)+"\n";
+      val += "}";
+      return val;
+    }
+
+    #region ToString Content
+    private static string MemberString(System.ValueType value) {
+      return value.ToString() ?? string.Empty;
+    }
+
+    private static string MemberString(object? o) {
+      if (o == null) {
+        return "{null}";
+      }
+      return o.ToString() ?? string.Empty;
+    }
+    private static string MemberString<T>(List<T> l) {
+      if (l == null) {
+        return "{null}";
+      }
+      if (l.Count < 1) {
+        return "(empty)";
+      }
+      string val = "[\n";
+      foreach (T item in l) {
+        val += $"{item}\n";
+      }
+      val += "]";
+      return val;
+    }
+    #endregion
+  }
+}

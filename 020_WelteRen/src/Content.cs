@@ -1,0 +1,50 @@
+using System.Collections.Generic;
+using AceTextEngine;
+
+namespace WelteRen
+{
+
+  public class Content
+  {
+    public Any? Data { get; set; }
+    public List<Content> Children { get; set; } = new List<Content>();
+    public int ID { get; set; }
+
+    override public string ToString()
+    {
+      string val = "Content {\n";
+      val += "ID: "+MemberString(ID)+"\n";
+      val += "Data: "+MemberString(Data)+"\n";
+      val += "Children: "+MemberString(Children)+"\n";
+      val += "}";
+      return val;
+    }
+
+    #region ToString Content
+    private static string MemberString(System.ValueType value) {
+      return value.ToString() ?? string.Empty;
+    }
+
+    private static string MemberString(object? o) {
+      if (o == null) {
+        return "{null}";
+      }
+      return o.ToString() ?? string.Empty;
+    }
+    private static string MemberString<T>(List<T> l) {
+      if (l == null) {
+        return "{null}";
+      }
+      if (l.Count < 1) {
+        return "(empty)";
+      }
+      string val = "[\n";
+      foreach (T item in l) {
+        val += $"{item}\n";
+      }
+      val += "]";
+      return val;
+    }
+    #endregion
+  }
+}

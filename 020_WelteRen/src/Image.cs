@@ -1,0 +1,48 @@
+using System.Collections.Generic;
+using AceTextEngine;
+
+namespace WelteRen
+{
+
+  public class Image
+  {
+    public string? Label { get; set; } //this is not for specifying an accessible name. It is the label for the image.
+    public string? Src { get; set; } //this is the source URL for the image, if the objec was built straight from HTML
+
+    override public string ToString()
+    {
+      string val = "Image {\n";
+      val += "Label: "+MemberString(Label)+"\n";
+      val += "Src: "+MemberString(Src)+"\n";
+      val += "}";
+      return val;
+    }
+
+    #region ToString Content
+    private static string MemberString(System.ValueType value) {
+      return value.ToString() ?? string.Empty;
+    }
+
+    private static string MemberString(object? o) {
+      if (o == null) {
+        return "{null}";
+      }
+      return o.ToString() ?? string.Empty;
+    }
+    private static string MemberString<T>(List<T> l) {
+      if (l == null) {
+        return "{null}";
+      }
+      if (l.Count < 1) {
+        return "(empty)";
+      }
+      string val = "[\n";
+      foreach (T item in l) {
+        val += $"{item}\n";
+      }
+      val += "]";
+      return val;
+    }
+    #endregion
+  }
+}

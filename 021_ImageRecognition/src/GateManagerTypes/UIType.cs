@@ -1,0 +1,10 @@
+namespace GateManagerTypes
+{
+    enum UIType
+    {
+        None,
+        EarlyAdopterProgram,
+        Diagnostics,
+        Warning,
+    }
+}

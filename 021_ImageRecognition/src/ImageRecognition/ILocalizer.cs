@@ -1,0 +1,7 @@
+namespace ImageRecognition;
+
+
+public interface ILocalizer
+{
+    string Localize(string context, string text);
+}

@@ -1,0 +1,134 @@
+namespace Interop.ImageRecognition
+{
+using System;
+using System.Runtime.InteropServices;
+using System.Security;
+using System.Runtime.CompilerServices;
+
+
+	[ComImport, Guid("D23C3335-F370-4DD4-89BD-17C504FBB639"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown), TypeIdentifier]
+	public interface IImageRecognitionController
+	{
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		void Init();
+		
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		void Done();
+		
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		void RegisterForNotifications([MarshalAs(UnmanagedType.Interface), In] IImageRecognitionNotification notification);
+	}
+
+	[ComImport, Guid("0000000C-0000-0000-C000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown), TypeIdentifier]
+	public interface IStream : ISequentialStream
+	{
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		void RemoteRead(out byte pv, [In] uint cb, out uint pcbRead);
+		
+		[SpecialName]
+		public sealed extern void _VtblGap1_1();
+		
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		void RemoteSeek([In] _LARGE_INTEGER dlibMove, [In] uint dwOrigin, out _ULARGE_INTEGER plibNewPosition);
+		
+		[SpecialName]
+		public sealed extern void _VtblGap2_6();
+		
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		void Stat(out tagSTATSTG pstatstg, [In] uint grfStatFlag);
+	}
+
+	[TypeIdentifier("4CD80EFF-D51C-4BB9-9AEC-2882E8958DD7", "Interop.ImageRecognition.PSAILabelStatus")]
+	public enum PSAILabelStatus
+	{
+		PSAILabelStatus_OK,
+		PSAILabelStatus_Error
+	}
+
+	[TypeIdentifier("4CD80EFF-D51C-4BB9-9AEC-2882E8958DD7", "Interop.ImageRecognition.PSAgeGroup")]
+	public enum PSAgeGroup
+	{
+		PSAgeGroup_Child = 101,
+		PSAgeGroup_Teen,
+		PSAgeGroup_Adult,
+		PSAgeGroup_Unknown
+	}
+
+	[TypeIdentifier("4CD80EFF-D51C-4BB9-9AEC-2882E8958DD7", "Interop.ImageRecognition.PSChatStatus")]
+	public enum PSChatStatus
+	{
+		PSChatStatus_OK,
+		PSChatStatus_Error
+	}
+
+	[TypeIdentifier("4CD80EFF-D51C-4BB9-9AEC-2882E8958DD7", "Interop.ImageRecognition.PSRequestRoute")]
+	public enum PSRequestRoute
+	{
+		PSRequestRoute_WebAPI,
+		PSRequestRoute_FusionAI
+	}
+
+	[TypeIdentifier("4CD80EFF-D51C-4BB9-9AEC-2882E8958DD7", "Interop.ImageRecognition.PSServiceOptions")]
+	public enum PSServiceOptions
+	{
+		PSServiceOptions_Single = 0,
+		PSServiceOptions_Multi = 1,
+		PSServiceOptions_FaceInView = 2,
+		PSServiceOptions_Legacy = 4
+	}
+
+	[StructLayout(LayoutKind.Sequential, Pack = 4), TypeIdentifier("4CD80EFF-D51C-4BB9-9AEC-2882E8958DD7", "Interop.ImageRecognition._FILETIME")]
+	public struct _FILETIME
+	{
+		public uint dwLowDateTime;
+		public uint dwHighDateTime;
+	}
+
+	[StructLayout(LayoutKind.Sequential, Pack = 8), TypeIdentifier("4CD80EFF-D51C-4BB9-9AEC-2882E8958DD7", "Interop.ImageRecognition._LARGE_INTEGER")]
+	public struct _LARGE_INTEGER
+	{
+		public long QuadPart;
+	}
+
+	[StructLayout(LayoutKind.Sequential, Pack = 8), TypeIdentifier("4CD80EFF-D51C-4BB9-9AEC-2882E8958DD7", "Interop.ImageRecognition._ULARGE_INTEGER")]
+	public struct _ULARGE_INTEGER
+	{
+		public ulong QuadPart;
+	}
+
+	[StructLayout(LayoutKind.Sequential, Pack = 4), TypeIdentifier("4CD80EFF-D51C-4BB9-9AEC-2882E8958DD7", "Interop.ImageRecognition.tagRECT")]
+	public struct tagRECT
+	{
+		public int left;
+		public int top;
+		public int right;
+		public int bottom;
+	}
+
+	[StructLayout(LayoutKind.Sequential, Pack = 8), TypeIdentifier("4CD80EFF-D51C-4BB9-9AEC-2882E8958DD7", "Interop.ImageRecognition.tagSTATSTG")]
+	public struct tagSTATSTG
+	{
+		[MarshalAs(UnmanagedType.LPWStr)]
+		public string pwcsName;
+		
+		public uint type;
+
+		public _ULARGE_INTEGER cbSize;
+
+		public _FILETIME mtime;
+
+		public _FILETIME ctime;
+
+		public _FILETIME atime;
+
+		public uint grfMode;
+
+		public uint grfLocksSupported;
+
+		public Guid clsid;
+
+		public uint grfStateBits;
+
+		public uint reserved;
+	}
+}

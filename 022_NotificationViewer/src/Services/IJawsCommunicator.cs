@@ -1,0 +1,9 @@
+namespace NotificationViewer.Services
+{
+    public interface IJawsCommunicator
+    {
+        void SetEnableRules(bool enabled);
+        void PreviewSpeechOfRule(RulePreviewData rulePreviewData);
+        void PreviewBrailleOfRule(RulePreviewData rulePreviewData);
+    }
+}

@@ -1,0 +1,9 @@
+namespace CydaVan.ReportDetails;
+
+using CydaVan.ReportDetails.DataCollectors;
+using CydaVan.Settings;
+ 
+public interface IDataCollectorFactory
+{
+    DataCollector MakeDataCollector(CollectorSettings dataCollectorSettings);
+}

@@ -1,0 +1,11 @@
+namespace VoiceInstallerClient
+{
+    class Program
+    {
+        static void Main(string[] args)
+        {
+            VoiceInstaller voiceInstaller = new VoiceInstaller();
+            voiceInstaller.CommunicateWithTheServer();
+        }
+    }
+}

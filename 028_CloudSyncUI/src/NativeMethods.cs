@@ -1,0 +1,6 @@
+namespace CloudSyncUI
+{
+    internal class NativeMethods
+    {
+    }
+}
