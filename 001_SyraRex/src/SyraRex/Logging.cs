@@ -37,23 +37,23 @@ namespace SyraRex
     {
         private const EventKeywords defaultFlag = (EventKeywords)1;
         private const string defaultSubComponentName = "Base";
-        public static void SoldaTor(LogComponent ev, [CallerLineNumber] uint sourceLineNumber = 0)
+        public static void FSLog(LogComponent ev, [CallerLineNumber] uint sourceLineNumber = 0)
         {
             ev.Write(EventLevel.Verbose, defaultFlag, defaultSubComponentName, sourceLineNumber);
         }
 
-        public static void SoldaTor(LogSubcomponent ev, [CallerLineNumber] uint sourceLineNumber = 0)
+        public static void FSLog(LogSubcomponent ev, [CallerLineNumber] uint sourceLineNumber = 0)
         {
             ev.Component.Write(EventLevel.Verbose, ev.Flag, ev.Name, sourceLineNumber);
         }
 
 
-        public static void SoldaTor(LogComponent ev, string msg, params object[] args)
+        public static void FSLog(LogComponent ev, string msg, params object[] args)
         {
             ev.Write(EventLevel.Verbose, defaultFlag, defaultSubComponentName, msg, args);
         }
 
-        public static void SoldaTor(LogSubcomponent ev, string msg, params object[] args)
+        public static void FSLog(LogSubcomponent ev, string msg, params object[] args)
         {
             ev.Component.Write(EventLevel.Verbose, ev.Flag, ev.Name, msg, args);
         }
@@ -61,68 +61,68 @@ namespace SyraRex
 
 
 
-        public static void SoldaTorInformation(LogComponent ev, string msg, params object[] args)
+        public static void FSLogInformation(LogComponent ev, string msg, params object[] args)
         {
             ev.Write(EventLevel.Informational, defaultFlag, defaultSubComponentName, msg, args);
         }
 
-        public static void SoldaTorInformation(LogSubcomponent ev, string msg, params object[] args)
+        public static void FSLogInformation(LogSubcomponent ev, string msg, params object[] args)
         {
             ev.Component.Write(EventLevel.Informational, ev.Flag, ev.Name, msg, args);
         }
 
-        public static void SoldaTorInformation(LogSubcomponent ev, Exception ex, [CallerLineNumber] uint sourceLineNumber = 0)
+        public static void FSLogInformation(LogSubcomponent ev, Exception ex, [CallerLineNumber] uint sourceLineNumber = 0)
         {
             ev.Component.Write(EventLevel.Informational, ev.Flag, ev.Name, ex, sourceLineNumber);
         }
 
-        public static void SoldaTorWarning(LogComponent ev, string msg, params object[] args)
+        public static void FSLogWarning(LogComponent ev, string msg, params object[] args)
         {
             ev.Write(EventLevel.Warning, defaultFlag, defaultSubComponentName, msg, args);
         }
 
-        public static void SoldaTorWarning(LogSubcomponent ev, string msg, params object[] args)
+        public static void FSLogWarning(LogSubcomponent ev, string msg, params object[] args)
         {
             ev.Component.Write(EventLevel.Warning, ev.Flag, ev.Name, msg, args);
         }
 
-        public static void SoldaTorError(LogComponent ev, string msg, params object[] args)
+        public static void FSLogError(LogComponent ev, string msg, params object[] args)
         {
             ev.Write(EventLevel.Error, defaultFlag, defaultSubComponentName, msg, args);
         }
 
-        public static void SoldaTorError(LogSubcomponent ev, string msg, params object[] args)
+        public static void FSLogError(LogSubcomponent ev, string msg, params object[] args)
         {
             ev.Component.Write(EventLevel.Error, ev.Flag, ev.Name, msg, args);
         }
 
-        public static void SoldaTorError(LogComponent ev, Exception ex, [CallerLineNumber] uint sourceLineNumber = 0)
+        public static void FSLogError(LogComponent ev, Exception ex, [CallerLineNumber] uint sourceLineNumber = 0)
         {
             ev.Write(EventLevel.Error, defaultFlag, defaultSubComponentName, ex, sourceLineNumber);
         }
 
-        public static void SoldaTorError(LogSubcomponent ev, Exception ex, [CallerLineNumber] uint sourceLineNumber = 0)
+        public static void FSLogError(LogSubcomponent ev, Exception ex, [CallerLineNumber] uint sourceLineNumber = 0)
         {
             ev.Component.Write(EventLevel.Error, ev.Flag, ev.Name, ex, sourceLineNumber);
         }
 
-        public static void SoldaTorFatal(LogComponent ev, string msg, params object[] args)
+        public static void FSLogFatal(LogComponent ev, string msg, params object[] args)
         {
             ev.Write(EventLevel.Critical, defaultFlag, defaultSubComponentName, msg, args);
         }
 
 
-        public static void SoldaTorFatal(LogSubcomponent ev, string msg, params object[] args)
+        public static void FSLogFatal(LogSubcomponent ev, string msg, params object[] args)
         {
             ev.Component.Write(EventLevel.Critical, ev.Flag, ev.Name, msg, args);
         }
 
-        public static void SoldaTorFatal(LogComponent ev, Exception ex, [CallerLineNumber] uint sourceLineNumber = 0)
+        public static void FSLogFatal(LogComponent ev, Exception ex, [CallerLineNumber] uint sourceLineNumber = 0)
         {
             ev.Write(EventLevel.Critical, defaultFlag, defaultSubComponentName, ex, sourceLineNumber);
         }
 
-        public static void SoldaTorFatal(LogSubcomponent ev, Exception ex, [CallerLineNumber] uint sourceLineNumber = 0)
+        public static void FSLogFatal(LogSubcomponent ev, Exception ex, [CallerLineNumber] uint sourceLineNumber = 0)
         {
             ev.Component.Write(EventLevel.Critical, ev.Flag, ev.Name, ex, sourceLineNumber);
         }

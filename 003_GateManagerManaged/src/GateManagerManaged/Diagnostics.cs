@@ -31,7 +31,7 @@ namespace GateManagerManaged
             var diagnosticsFile = GetDiagnosticsFilePath(product, version, isInteractiveUser);
             if (string.IsNullOrWhiteSpace(diagnosticsFile))
             {
-                Logging.SoldaTorError(LogGateManager.General, "Dump: Disgnostics file path is not set.");
+                Logging.FSLogError(LogGateManager.General, "Dump: Disgnostics file path is not set.");
                 return;
             }
             try
@@ -40,7 +40,7 @@ namespace GateManagerManaged
                 var configDir = Path.GetDirectoryName(diagnosticsFile);
                 if (configDir == null)
                 {
-                    Logging.SoldaTorError(LogGateManager.General, "Dump: Disgnostics file path was not found.");
+                    Logging.FSLogError(LogGateManager.General, "Dump: Disgnostics file path was not found.");
                     return;
                 }
                 if (!Directory.Exists(configDir))
@@ -67,7 +67,7 @@ namespace GateManagerManaged
             }
             catch (Exception ex)
             {
-                Logging.SoldaTorError(LogGateManager.General, ex);
+                Logging.FSLogError(LogGateManager.General, ex);
             }
         }
 
@@ -75,13 +75,13 @@ namespace GateManagerManaged
         {
             if (string.IsNullOrWhiteSpace(product) || version == null)
             {
-                Logging.SoldaTorError(LogGateManager.General, "GetDiagnosticsFilePath: Product name or version is not set.");
+                Logging.FSLogError(LogGateManager.General, "GetDiagnosticsFilePath: Product name or version is not set.");
                 return string.Empty;
             }
             var dataRoot = FeatureGateSettingsFactory.GetGateManagerDirectory(isInteractiveUser);
             if (string.IsNullOrWhiteSpace(dataRoot))
             {
-                Logging.SoldaTorError(LogGateManager.General, "v: Gate Manager directory is not set.");
+                Logging.FSLogError(LogGateManager.General, "v: Gate Manager directory is not set.");
                 return string.Empty;
             }
             var configFilename = $"{product}.json";

@@ -96,12 +96,12 @@ namespace GateManagerManaged
 			var featureStateFile = GetSettingsFilePath(product, version, isInteractiveUser);
 			if (string.IsNullOrWhiteSpace(featureStateFile))
 			{
-				Logging.SoldaTorError(LogGateManager.General, "Feature gate settings path is not set.");
+				Logging.FSLogError(LogGateManager.General, "Feature gate settings path is not set.");
 				return new FeatureGateSettings();
 			}
 			if (!File.Exists(featureStateFile))
 			{
-				Logging.SoldaTor(LogGateManager.General, "Feature gate settings file does not exist.");
+				Logging.FSLog(LogGateManager.General, "Feature gate settings file does not exist.");
 				return new FeatureGateSettings();
 			}
 			try
@@ -111,13 +111,13 @@ namespace GateManagerManaged
 				{
 					json = File.ReadAllText(featureStateFile);
 				}
-				Logging.SoldaTorInformation(LogGateManager.General, $"Loading feature states from {featureStateFile}.");
+				Logging.FSLogInformation(LogGateManager.General, $"Loading feature states from {featureStateFile}.");
 				var featureGateSettings = JsonSerializer.Deserialize<FeatureGateSettings>(json);
 				if (featureGateSettings != null) return featureGateSettings;
             }
 			catch (Exception ex)
 			{
-                Logging.SoldaTorError(LogGateManager.General, ex);
+                Logging.FSLogError(LogGateManager.General, ex);
             }
             return new FeatureGateSettings();
 		}
@@ -126,13 +126,13 @@ namespace GateManagerManaged
 		{
             if (Override != null)
 			{ 
-				Logging.SoldaTorError(LogGateManager.General, "Override is set so we should not save.");
+				Logging.FSLogError(LogGateManager.General, "Override is set so we should not save.");
 				return;
 			}
 			var featureStateFile = GetSettingsFilePath(product, version, isInteractiveUser);
 			if (string.IsNullOrWhiteSpace(featureStateFile))
 			{
-                Logging.SoldaTorError(LogGateManager.General, "Feature gate settings file path is not set.");
+                Logging.FSLogError(LogGateManager.General, "Feature gate settings file path is not set.");
                 return;
             }
             try
@@ -141,7 +141,7 @@ namespace GateManagerManaged
 				var configDir = Path.GetDirectoryName(featureStateFile);
 				if (configDir == null)
 				{
-                    Logging.SoldaTorError(LogGateManager.General, "Feature gate settings path was not found.");
+                    Logging.FSLogError(LogGateManager.General, "Feature gate settings path was not found.");
 					return;
                 }
 				if (!Directory.Exists(configDir))
@@ -156,7 +156,7 @@ namespace GateManagerManaged
                     DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingNull
                 };
                 var json = JsonSerializer.Serialize(featureGateSettings, options);
-				Logging.SoldaTorInformation(LogGateManager.General, $"Saving feature states to {featureStateFile}.");
+				Logging.FSLogInformation(LogGateManager.General, $"Saving feature states to {featureStateFile}.");
 				lock (_instance)
 				{
 					File.WriteAllText(featureStateFile, json);
@@ -164,7 +164,7 @@ namespace GateManagerManaged
 			}
 			catch (Exception ex)
 			{
-                Logging.SoldaTorError(LogGateManager.General, ex);
+                Logging.FSLogError(LogGateManager.General, ex);
             }
 		}
 
@@ -188,7 +188,7 @@ namespace GateManagerManaged
 			}
 			catch (Exception ex)
 			{
-				Logging.SoldaTorError(LogGateManager.General, ex);
+				Logging.FSLogError(LogGateManager.General, ex);
 			}
 			return string.Empty;
 		}
@@ -200,13 +200,13 @@ namespace GateManagerManaged
 		{
 			if (string.IsNullOrWhiteSpace(product) || version == null)
 			{
-				Logging.SoldaTorError(LogGateManager.General, "Product name or version is not set.");
+				Logging.FSLogError(LogGateManager.General, "Product name or version is not set.");
 				return string.Empty;
 			}
 			var dataRoot = GetGateManagerDirectory(isInteractiveUser);
 			if (string.IsNullOrWhiteSpace(dataRoot))
 			{
-				Logging.SoldaTorError(LogGateManager.General, "Gate Manager directory is not set.");
+				Logging.FSLogError(LogGateManager.General, "Gate Manager directory is not set.");
 				return string.Empty;
 			}
 			var configFilename = $"{product}.json";
