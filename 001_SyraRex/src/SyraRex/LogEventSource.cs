@@ -34,7 +34,7 @@ namespace SyraRex
                 if (method == null)
                     continue;
 
-                if (method.Module.Name.StartsWith("AldeVik"))
+                if (method.Module == typeof(LogEventSource).Module)
                     continue;
 
                 return frame;
