@@ -39,7 +39,7 @@ namespace SeamlessUpdater.Core
 
             if (segmentSize < SegmentSizeMinimum || segmentSize > SegmentSizeMaximum)
             {
-                Logging.FSLogError(Logger.Base, $"Segment size out of range ${segmentSize}");
+                Logging.FSLogError(Logger.Base, $"Segment size out of range {segmentSize}");
                 return false;
             }
 
