@@ -13,6 +13,7 @@ namespace Examples
                 case "log": return Log(input);
                 case "luis": return Luis(input);
                 case "update": return Update(input);
+                case "voices": return Voices(input);
                 default:
                     Console.Error.WriteLine("usage: examples <part> <input...>  (parts: see README)");
                     return 2;
