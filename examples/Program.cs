@@ -14,6 +14,7 @@ namespace Examples
                 case "luis": return Luis(input);
                 case "update": return Update(input);
                 case "voices": return Voices(input);
+                case "faces": return Faces(input);
                 default:
                     Console.Error.WriteLine("usage: examples <part> <input...>  (parts: see README)");
                     return 2;

@@ -31,7 +31,7 @@ public class BlazeFaceDetector : IFaceDetector {
   /// </summary>
   /// <returns>A string that represents the full path of the ONNX model file. If the main module of the program is null, it returns just the ONNX model name.</returns>
   private static string GetOnnxModelPath() {
-    string? curPath = Process.GetCurrentProcess().MainModule?.FileName;
+    string? curPath = Path.Combine(AppContext.BaseDirectory, _onnxModelFileName);
 
     if (curPath == null) return _onnxModelFileName;
 
