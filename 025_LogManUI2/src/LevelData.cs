@@ -1,5 +1,5 @@
 using System.Linq;
-using Microsoft.Diagnostics.Tracing;
+using SyraRex;
 
 namespace LogManUI2
 {
