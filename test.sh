@@ -6,8 +6,12 @@ cd "$(dirname "$0")"
 export DOTNET_CLI_TELEMETRY_OPTOUT=1 DOTNET_NOLOGO=1
 dotnet restore ClientApps.sln
 dotnet build ClientApps.sln --no-restore -c Debug
-dotnet test tests/Tests.csproj --no-build -c Debug
-if [ -d tests/WinForms ]; then
-  dotnet build tests/WinForms -c Debug
-  xvfb-run -a mono tests/WinForms/bin/Debug/net48/xunit.console.exe tests/WinForms/bin/Debug/net48/WinFormsTests.dll
-fi
+log=$(mktemp)
+dotnet test tests/Tests.csproj --no-build -c Debug | tee "$log"
+packages=$(dotnet nuget locals global-packages --list | sed 's/^global-packages: //')
+xvfb-run -a mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" tests/WinForms/bin/Debug/net48/WinFormsTests.dll | tee -a "$log"
+# One closing line for both runners.
+awk '/Passed!|Failed!/ { for (i = 1; i <= NF; i++) { if ($i == "Failed:") f += $(i+1); if ($i == "Passed:") p += $(i+1) } }
+     /Total: .*Errors:/ { gsub(",", ""); for (i = 1; i <= NF; i++) { if ($i == "Total:") t = $(i+1); if ($i == "Errors:" || $i == "Failed:" || $i == "Skipped:") { t -= $(i+1); if ($i != "Skipped:") f += $(i+1) } } p += t }
+     END { printf "%d passed, %d failed\n", p, f }' "$log"
+rm -f "$log"
