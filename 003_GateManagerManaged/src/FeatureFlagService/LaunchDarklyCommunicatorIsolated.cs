@@ -192,11 +192,11 @@ class LaunchDarklyCommunicatorIsolated : IFeatureFlagService
         if (IsInitialized == false)
         {
             Logging.FSLog(LogGateManager.General, "LaunchDarklyCommunicator is not initialized.");
-            return FeatureFlagStates.Disabled;
+            return FeatureFlagStates.NotAbleToDetermine;
         }
 
         if (_featureFlagServiceIsolated == null)
-            return _featureFlagServiceStatic?.GetFeatureFlagState(featureId) ?? FeatureFlagStates.Disabled;
+            return _featureFlagServiceStatic?.GetFeatureFlagState(featureId) ?? FeatureFlagStates.NotAbleToDetermine;
 
         var featureFlagState = _featureFlagServiceIsolated.GetFeatureFlagState(featureId);
         return (FeatureFlagStates)(int)featureFlagState;

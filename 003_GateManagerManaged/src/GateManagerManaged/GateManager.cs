@@ -492,7 +492,7 @@ namespace GateManagerManaged
 
                 if (_gateManagerConfig?.IsOnline == true && IsInteractiveUser)
                 {
-                    using (GateManagerFeatureGates gateManagerFeatureGates = new GateManagerFeatureGates(includeEAPFeatures: true, isInteractiveUser: IsInteractiveUser))
+                    using (GateManagerFeatureGates gateManagerFeatureGates = new GateManagerFeatureGates(isOnline: true, isInteractiveUser: IsInteractiveUser))
                     {
                         sendFeedback = gateManagerFeatureGates.AllowSendFeedback;
                     }
@@ -546,7 +546,7 @@ namespace GateManagerManaged
 
         private void OnEarlyAdopterProgramUIStateChanged(IntPtr hWnd, bool visible)
         {
-            InvokeUIStateChangedEventAsync(UIType.Diagnostics, hWnd, visible);
+            InvokeUIStateChangedEventAsync(UIType.EarlyAdopterProgram, hWnd, visible);
 
             // The WindowStateChanged event is raised from the UI thread Dispose method,
             // so it is enough to destroy here the object reference.
@@ -899,11 +899,11 @@ namespace GateManagerManaged
 
                 switch ((FeatureFlagStates)featureFlagState.Value)
                 {
-                    case FeatureFlagStates.ConnectionFailure:
+                    case FeatureFlagStates.NotAbleToDetermine:
                         Logging.FSLogWarning(LogGateManager.General, "Connection has failed. Keeping cached settings for feature - {0}", featureId);
                         continue;
 
-                    case FeatureFlagStates.NotFound:
+                    case FeatureFlagStates.NotDefined:
                         Logging.FSLog(LogGateManager.General, "feature flag is not defined, clear the cache - {0}", featureId);
                         serviceEnabled = null;
                         break;

@@ -50,7 +50,7 @@ namespace GateManagerManaged
                     var hr = telemetryClient.Initialize(telemetryProduct, false);
                     if (hr < 0)
                     {
-                        SyraRex.Logging.FSLogError(SyraRex.LogComponent.LogGateManager.General, "Telemetry was not initialized {0}.", hr.ToString("X"));
+                        SyraRex.Logging.FSLogError(LogGateManager.General, "Telemetry was not initialized {0}.", hr.ToString("X"));
                         return;
                     }
 

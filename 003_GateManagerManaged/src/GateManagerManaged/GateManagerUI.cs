@@ -23,7 +23,7 @@ namespace GateManagerManaged
         {
             _managerConfig = compositeGateManager.PrimaryGateManager.GateManagerConfig;
             _compositeGateManager = compositeGateManager;
-            _allowFeedback = allowFeedback && ((uiFlags & UIFlags.NoFeedback) != UIFlags.NoFeedback);
+            _allowFeedback = allowFeedback && ((uiFlags & UIFlags.NoSendFeedback) != UIFlags.NoSendFeedback);
             _noAutoRestart = (uiFlags & UIFlags.NoAutoRestart) == UIFlags.NoAutoRestart;
             Language = System.Windows.Markup.XmlLanguage.GetLanguage(System.Globalization.CultureInfo.CurrentUICulture.IetfLanguageTag);
             InitializeComponent();

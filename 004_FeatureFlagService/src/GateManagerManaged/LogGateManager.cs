@@ -5,7 +5,7 @@ using System.Diagnostics.Tracing;
 namespace GateManagerManaged
 {
     [EventSource(Name = "GateManager", Guid = "EE30A3E4-20F4-4E8D-8CBE-F7901D72F36E")]
-    internal class LogGateManager : LogComponent
+    public class LogGateManager : LogComponent
     {
         private LogGateManager() { }
 
