@@ -4,7 +4,7 @@ using SyraRex;
 
 namespace NotificationViewer
 {
-    public class CommandLine
+    public class CommandLine : Services.IAppConfig
     {
         public string Language { get; private set; } = "enu";
         public string UserSettingsPath { get; private set; } = String.Empty;

@@ -25,10 +25,11 @@ namespace NotificationViewer.Services
 
     public enum RegexValidationResult
     {
-        Success,
+        NoError,
         NoMatch,
-        MalformedExpression,
+        InvalidPattern,
         InvalidInput,
+        PatternTimedOut,
     }
 
     public enum TelemetryDataPointName

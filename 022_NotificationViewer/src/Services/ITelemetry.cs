@@ -9,7 +9,7 @@ namespace NotificationViewer.Services
 
         void Submit(TelemetryDataPointName dataPointName, string attributeName, string attributeValue);
 
-        void Submit(TelemetryDataPointName dataPointName, IEnumerable<(string attributeName, string attributeValue)> attributeNameValuePairs);
+        void Submit(TelemetryDataPointName dataPointName, params IEnumerable<(string attributeName, string attributeValue)> attributeNameValuePairs);
 
         void Submit(TelemetryDataPointName dataPointName, IEnumerable<Tuple<string, string>> attributeNameValuePairs);
     }

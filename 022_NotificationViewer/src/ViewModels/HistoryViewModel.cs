@@ -199,11 +199,11 @@ namespace NotificationViewer.ViewModels
         /// </summary>
         private void Initialize()
         {
-            _ = SyraRex.Logging.FSLog(Logger.General, "Initializing history");
+            SyraRex.Logging.FSLog(Logger.General, "Initializing history");
 
             // Order the notifications by date.
             var notifications = m_notificationProvider.GetAllNotifications().OrderByDescending(item => item.Timestamp);
-            _ = SyraRex.Logging.FSLog(Logger.General, $"Got {notifications.Count()} notifications");
+            SyraRex.Logging.FSLog(Logger.General, $"Got {notifications.Count()} notifications");
 
             // Configure the data.
             NotificationHistory = new ObservableCollection<NotificationData>(notifications);

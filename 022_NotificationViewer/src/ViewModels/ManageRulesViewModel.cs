@@ -183,9 +183,9 @@ namespace NotificationViewer.ViewModels
         /// </summary>
         private void Initialize()
         {
-            _ = SyraRex.Logging.FSLog(Logger.General, "Initializing rules");
+            SyraRex.Logging.FSLog(Logger.General, "Initializing rules");
             var rules = m_ruleProvider.GetAllRules();
-            _ = SyraRex.Logging.FSLog(Logger.General, $"Got {rules.Count} rules.");
+            SyraRex.Logging.FSLog(Logger.General, $"Got {rules.Count} rules.");
 
             // Configure the data.
             Rules = new ObservableCollection<ObservableRule>(rules.Select((r) => new ObservableRule(r)));
@@ -205,9 +205,9 @@ namespace NotificationViewer.ViewModels
         /// </summary>
         private void Reinitialize()
         {
-            _ = SyraRex.Logging.FSLog(Logger.General, "Reinitializing rules");
+            SyraRex.Logging.FSLog(Logger.General, "Reinitializing rules");
             var rules = m_ruleProvider.GetAllRules();
-            _ = SyraRex.Logging.FSLog(Logger.General, $"Got {rules.Count} rules.");
+            SyraRex.Logging.FSLog(Logger.General, $"Got {rules.Count} rules.");
 
             // Loop through the existing items.
             for (var idx = 0; idx < Rules.Count; idx++)
@@ -254,7 +254,7 @@ namespace NotificationViewer.ViewModels
                 // Request modification of the rule.
                 if (Messenger.Send<UserCreateRuleRequestMessage>())
                 {
-                    _ = SyraRex.Logging.FSLog(Logger.General, $"User modified rule");
+                    SyraRex.Logging.FSLog(Logger.General, $"User modified rule");
 
                     // Re-initialize the page to represent new data.
                     var currentRuleIndex = Rules.IndexOf(SelectedRule);
@@ -285,7 +285,7 @@ namespace NotificationViewer.ViewModels
                     // Determine the position of the current item in the collection.
                     var currentRuleIndex = Rules.IndexOf(SelectedRule);
                     var ruleIdxToSelect = currentRuleIndex > 1 ? currentRuleIndex - 1 : 0;
-                    _ = SyraRex.Logging.FSLog(Logger.General, $"User confirmed, deleting rule {SelectedRule.Id}");
+                    SyraRex.Logging.FSLog(Logger.General, $"User confirmed, deleting rule {SelectedRule.Id}");
 
                     // Delete the currently selected rule.
                     m_ruleProvider.DeleteRule(SelectedRule.Id);
@@ -363,7 +363,7 @@ namespace NotificationViewer.ViewModels
                 // Abort if we are trying to move the precedence of the first rule.
                 if (currentRuleIndex == 0)
                 {
-                    _ = SyraRex.Logging.FSLog(Logger.General, $"Trying to move the first rule up, aborting...");
+                    SyraRex.Logging.FSLog(Logger.General, $"Trying to move the first rule up, aborting...");
                     return;
                 }
 
@@ -398,7 +398,7 @@ namespace NotificationViewer.ViewModels
                 // Abort if we are trying to move the precedence of the last rule.
                 if ((currentRuleIndex + 1) >= Rules.Count)
                 {
-                    _ = SyraRex.Logging.FSLog(Logger.General, $"Trying to move the last rule down, aborting...");
+                    SyraRex.Logging.FSLog(Logger.General, $"Trying to move the last rule down, aborting...");
                     return;
                 }
 

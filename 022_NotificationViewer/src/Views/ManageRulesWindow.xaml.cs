@@ -9,7 +9,7 @@ using NotificationViewer.ViewModels;
 using NotificationViewer.ViewModels.Messages;
 using NotificationViewer.Views.Controls;
 using CommunityToolkit.Mvvm.Messaging;
-using SyraRex = FSLogDotNetCore.Logging;
+using SyraRex;
 
 namespace NotificationViewer.Views
 {

@@ -7,7 +7,7 @@ namespace NotificationViewer.Views.Behaviors
     {
         public static readonly DependencyProperty FlowDirectionFollowsCultureProperty =
             DependencyProperty.RegisterAttached(
-                "FlowDirectionFollowsCulture", typeof(bool), typeof(FocusBehavior),
+                "FlowDirectionFollowsCulture", typeof(bool), typeof(WindowBehavior),
                 new PropertyMetadata(false, OnFlowDirectionFollowsCultureChanged));
 
         public static bool GetFlowDirectionFollowsCulture(DependencyObject obj)
