@@ -395,7 +395,7 @@ namespace MathServer
             }
             foreach (Element e in elements[0])
             {
-                if (e.data.Crossout == Crossout.None)
+                if (e.data.Crossout == Crossout.NotSet)
                 {
                     e.data.Crossout = Crossout.Yes;
                 }

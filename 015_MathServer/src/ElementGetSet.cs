@@ -7,10 +7,6 @@ using System.Windows;
 // attribute for something that only applies to MathML (or even less) every time... UGH!
 
 namespace MathServer {
-   public enum ElementaryMathRowType { Unknown, Subtraction, Division, Multiplication };
-   public enum ElementSimplicity { Simple, Complex, VeryComplex, NeedsStacking, NeedsParens, Weird };
-   
-   public enum Crossout { NotSet, NotCrossed, CrossedOut, Highlighted };
 
    public class ElementData {
 

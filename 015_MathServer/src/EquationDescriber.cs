@@ -1,4 +1,4 @@
-using MathCATDotNetAPI;
+using MathCatDotNetAPI;
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;

@@ -53,7 +53,8 @@ namespace MathServer
         Table,
         TableRow,
         TableCell,
-        TableEmptyCell
+        TableEmptyCell,
+        TableCellInNonMstyleSurroundingMath
     }
 
     public enum Crossout
@@ -75,7 +76,8 @@ namespace MathServer
     {
         Simple,
         Complex,
-        SimpleBecomingComplex
+        SimpleBecomingComplex,
+        Default = Simple
     }
 
     internal enum DescriptionContext

@@ -1,6 +1,6 @@
 using System;
 using System.Xml;
-using MathCATDotNetAPI;
+using MathCatDotNetAPI;
 
 namespace MathServer
 {
@@ -12,9 +12,7 @@ namespace MathServer
             string mathServerXMLFile = Global.GetSettingsFilePath("MathDescriber.xml");
             if (mathServerXMLFile == null)
             {
-                System.Windows.MessageBox.Show(string.Format(StringResource.FileNotFound,
-                    "MathServer.xml"), StringResource.Title, System.Windows.MessageBoxButton.OK,
-                                               System.Windows.MessageBoxImage.Information);
+                MathViewerMessage.Show(string.Format(StringResource.FileNotFound, "MathDescriber.xml"));
                 return;
             }
 
@@ -24,9 +22,7 @@ namespace MathServer
             }
             catch (Exception)
             {
-                System.Windows.MessageBox.Show(string.Format(StringResource.OpenFileError, mathServerXMLFile),
-                    StringResource.Title, System.Windows.MessageBoxButton.OK,
-                                               System.Windows.MessageBoxImage.Information);
+                MathViewerMessage.Show(string.Format(StringResource.OpenFileError, mathServerXMLFile));
                 return;
             }
 

@@ -113,7 +113,7 @@ namespace MathServer
         private string GetRowTypeDescription(Element element)
         {
             Element elem = ElementTypeGroups.IsStackRowOrCarries(element) ? element : element.parent;
-            if (elem == null || elem.data.ElementaryMathRowType == ElementaryMathRowType.None)
+            if (elem == null || elem.data.ElementaryMathRowType == ElementaryMathRowType.Unknown)
                 return null;
 
             string xpath = xPathStackRows + elem.data.ElementaryMathRowType;

@@ -3,9 +3,6 @@ using System.Xml;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Element = Interpretation.Element;
-using ElementType = Interpretation.ElementType;
-using ElementTypeGroups = Interpretation.ElementTypeGroups;
 
 namespace MathServer
 {

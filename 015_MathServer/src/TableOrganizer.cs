@@ -1,8 +1,5 @@
 using System;
 using System.Linq;
-using Element = Interpretation.Element;
-using ElementType = Interpretation.ElementType;
-using ElementTypeGroups = Interpretation.ElementTypeGroups;
 
 namespace MathServer
 {
@@ -140,7 +137,7 @@ namespace MathServer
             #region Code Contracts
 
             if (table == null) { return; }
-            if (table.type != Interpretation.ElementType.Table) { throw new System.Exception("Expected an element of type table."); }
+            if (table.type != ElementType.Table) { throw new System.Exception("Expected an element of type table."); }
 
             #endregion
 
