@@ -671,6 +671,7 @@ namespace MathServer
             {
                 throw new System.Exception("Expected node not to be null.");
             }
+            elements ??= new List<Element>();   // an empty <mfenced/> has no children
             XmlNode openNode = node.SelectSingleNode("@open");
             string openText = (IsValidTextNode(openNode) ? openNode.InnerText.Trim() : "(");
             XmlNode closeNode = node.SelectSingleNode("@close");

@@ -27,8 +27,8 @@ namespace MathServer
             if (longDivision.childCount < 3)
                 throw new Exception("Expected the LongDivision element to have at least two children.");
 
-            Element dividend = longDivision[0][0];
-            Element divisior = longDivision[2][0];
+            Element dividend = longDivision[2][0];
+            Element divisior = longDivision[0][0];
             Element answer = longDivision[1][0];
 
             string dividendText = GetTextContent(dividend);

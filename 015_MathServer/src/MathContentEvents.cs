@@ -235,306 +235,306 @@ namespace MathServer {
 
     // Hooking up events for .NET interop along with IProvideClassInfo
     public event ContentUpdatedHandler OnNextSubequation {
-      add { m_OnNextSubequation = value; }
+      add { m_OnNextSubequation += value; }
       remove { m_OnNextSubequation -= value; }
     }
 
     public event ContentUpdatedHandler OnPriorSubequation {
-      add { m_OnPriorSubequation = value; }
+      add { m_OnPriorSubequation += value; }
       remove { m_OnPriorSubequation -= value; }
     }
 
     public event ContentUpdatedHandler OnParentSubequation {
-      add { m_OnParentSubequation = value; }
+      add { m_OnParentSubequation += value; }
       remove { m_OnParentSubequation -= value; }
     }
 
     public event ContentUpdatedHandler OnFirstChildSubequation {
-      add { m_OnFirstChildSubequation = value; }
+      add { m_OnFirstChildSubequation += value; }
       remove { m_OnFirstChildSubequation -= value; }
     }
 
     public event ContentUpdatedHandler NoNextSubequation {
-      add { m_NoNextSubequation = value; }
+      add { m_NoNextSubequation += value; }
       remove { m_NoNextSubequation -= value; }
     }
 
     public event ContentUpdatedHandler NoPriorSubequation {
-      add { m_NoPriorSubequation = value; }
+      add { m_NoPriorSubequation += value; }
       remove { m_NoPriorSubequation -= value; }
     }
 
     public event ContentUpdatedHandler NoParentSubequation {
-      add { m_NoParentSubequation = value; }
+      add { m_NoParentSubequation += value; }
       remove { m_NoParentSubequation -= value; }
     }
 
     public event ContentUpdatedHandler NoFirstChildSubequation {
-      add { m_NoFirstChildSubequation = value; }
+      add { m_NoFirstChildSubequation += value; }
       remove { m_NoFirstChildSubequation -= value; }
     }
 
     public event ModeChangedHandler OnNavigationModeChanged {
-      add { m_OnNavigationModeChanged = value; }
+      add { m_OnNavigationModeChanged += value; }
       remove { m_OnNavigationModeChanged -= value; }
     }
 
     public event ContentUpdatedHandler OnStackNextRow {
-      add { m_OnStackNextRow = value; }
+      add { m_OnStackNextRow += value; }
       remove { m_OnStackNextRow -= value; }
     }
 
     public event ContentUpdatedHandler OnStackPriorRow {
-      add { m_OnStackPriorRow = value; }
+      add { m_OnStackPriorRow += value; }
       remove { m_OnStackPriorRow -= value; }
     }
 
     public event ContentUpdatedHandler NoStackNextRow {
-      add { m_NoStackNextRow = value; }
+      add { m_NoStackNextRow += value; }
       remove { m_NoStackNextRow -= value; }
     }
 
     public event ContentUpdatedHandler NoStackPriorRow {
-      add { m_NoStackPriorRow = value; }
+      add { m_NoStackPriorRow += value; }
       remove { m_NoStackPriorRow -= value; }
     }
 
     public event ContentUpdatedHandler OnStackPriorColumn {
-      add { m_OnStackPriorColumn = value; }
+      add { m_OnStackPriorColumn += value; }
       remove { m_OnStackPriorColumn -= value; }
     }
 
     public event ContentUpdatedHandler OnStackNextColumn {
-      add { m_OnStackNextColumn = value; }
+      add { m_OnStackNextColumn += value; }
       remove { m_OnStackNextColumn -= value; }
     }
 
     public event ContentUpdatedHandler NoStackPriorColumn {
-      add { m_NoStackPriorColumn = value; }
+      add { m_NoStackPriorColumn += value; }
       remove { m_NoStackPriorColumn -= value; }
     }
 
     public event ContentUpdatedHandler NoStackNextColumn {
-      add { m_NoStackNextColumn = value; }
+      add { m_NoStackNextColumn += value; }
       remove { m_NoStackNextColumn -= value; }
     }
 
     public event ContentUpdatedHandler OnStackJumpNextColumn {
-      add { m_OnStackJumpNextColumn = value; }
+      add { m_OnStackJumpNextColumn += value; }
       remove { m_OnStackJumpNextColumn -= value; }
     }
 
     public event ContentUpdatedHandler OnStackJumpPriorColumn {
-      add { m_OnStackJumpPriorColumn = value; }
+      add { m_OnStackJumpPriorColumn += value; }
       remove { m_OnStackJumpPriorColumn -= value; }
     }
 
     public event ContentUpdatedHandler OnStackFirstColumn {
-      add { m_OnStackFirstColumn = value; }
+      add { m_OnStackFirstColumn += value; }
       remove { m_OnStackFirstColumn -= value; }
     }
 
     public event ContentUpdatedHandler OnStackLastColumn {
-      add { m_OnStackLastColumn = value; }
+      add { m_OnStackLastColumn += value; }
       remove { m_OnStackLastColumn -= value; }
     }
 
     public event ContentUpdatedHandler OnStackFirst {
-      add { m_OnStackFirst = value; }
+      add { m_OnStackFirst += value; }
       remove { m_OnStackFirst -= value; }
     }
 
     public event ContentUpdatedHandler OnStackLast {
-      add { m_OnStackLast = value; }
+      add { m_OnStackLast += value; }
       remove { m_OnStackLast -= value; }
     }
 
     public event ContentUpdatedHandler AlreadyOnStackFirstColumn {
-      add { m_AlreadyOnStackFirstColumn = value; }
+      add { m_AlreadyOnStackFirstColumn += value; }
       remove { m_AlreadyOnStackFirstColumn -= value; }
     }
 
     public event ContentUpdatedHandler AlreadyOnStackLastColumn {
-      add { m_AlreadyOnStackLastColumn = value; }
+      add { m_AlreadyOnStackLastColumn += value; }
       remove { m_AlreadyOnStackLastColumn -= value; }
     }
 
     public event ContentUpdatedHandler AlreadyOnStackFirst {
-      add { m_AlreadyOnStackFirst = value; }
+      add { m_AlreadyOnStackFirst += value; }
       remove { m_AlreadyOnStackFirst -= value; }
     }
 
     public event ContentUpdatedHandler AlreadyOnStackLast {
-      add { m_AlreadyOnStackLast = value; }
+      add { m_AlreadyOnStackLast += value; }
       remove { m_AlreadyOnStackLast -= value; }
     }
 
     public event ContentUpdatedHandler OnLongDivisionSectionChange {
-      add { m_OnLongDivisionSectionChange = value; }
+      add { m_OnLongDivisionSectionChange += value; }
       remove { m_OnLongDivisionSectionChange -= value; }
     }
 
     public event ContentUpdatedHandler OnTableNextRow {
-      add { m_OnTableNextRow = value; }
+      add { m_OnTableNextRow += value; }
       remove { m_OnTableNextRow -= value; }
     }
 
     public event ContentUpdatedHandler OnTablePriorRow {
-      add { m_OnTablePriorRow = value; }
+      add { m_OnTablePriorRow += value; }
       remove { m_OnTablePriorRow -= value; }
     }
 
     public event ContentUpdatedHandler NoTableNextRow {
-      add { m_NoTableNextRow = value; }
+      add { m_NoTableNextRow += value; }
       remove { m_NoTableNextRow -= value; }
     }
 
     public event ContentUpdatedHandler NoTablePriorRow {
-      add { m_NoTablePriorRow = value; }
+      add { m_NoTablePriorRow += value; }
       remove { m_NoTablePriorRow -= value; }
     }
 
     public event ContentUpdatedHandler OnTablePriorColumn {
-      add { m_OnTablePriorColumn = value; }
+      add { m_OnTablePriorColumn += value; }
       remove { m_OnTablePriorColumn -= value; }
     }
 
     public event ContentUpdatedHandler OnTableNextColumn {
-      add { m_OnTableNextColumn = value; }
+      add { m_OnTableNextColumn += value; }
       remove { m_OnTableNextColumn -= value; }
     }
 
     public event ContentUpdatedHandler NoTablePriorColumn {
-      add { m_NoTablePriorColumn = value; }
+      add { m_NoTablePriorColumn += value; }
       remove { m_NoTablePriorColumn -= value; }
     }
 
     public event ContentUpdatedHandler NoTableNextColumn {
-      add { m_NoTableNextColumn = value; }
+      add { m_NoTableNextColumn += value; }
       remove { m_NoTableNextColumn -= value; }
     }
 
     public event ContentUpdatedHandler OnTableJumpUp {
-      add { m_OnTableJumpUp = value; }
+      add { m_OnTableJumpUp += value; }
       remove { m_OnTableJumpUp -= value; }
     }
 
     public event ContentUpdatedHandler OnTableJumpDown {
-      add { m_OnTableJumpDown = value; }
+      add { m_OnTableJumpDown += value; }
       remove { m_OnTableJumpDown -= value; }
     }
 
     public event ContentUpdatedHandler OnTableFirstColumn {
-      add { m_OnTableFirstColumn = value; }
+      add { m_OnTableFirstColumn += value; }
       remove { m_OnTableFirstColumn -= value; }
     }
 
     public event ContentUpdatedHandler OnTableLastColumn {
-      add { m_OnTableLastColumn = value; }
+      add { m_OnTableLastColumn += value; }
       remove { m_OnTableLastColumn -= value; }
     }
 
     public event ContentUpdatedHandler OnTableFirst {
-      add { m_OnTableFirst = value; }
+      add { m_OnTableFirst += value; }
       remove { m_OnTableFirst -= value; }
     }
 
     public event ContentUpdatedHandler OnTableLast {
-      add { m_OnTableLast = value; }
+      add { m_OnTableLast += value; }
       remove { m_OnTableLast -= value; }
     }
 
     public event ContentUpdatedHandler AlreadyOnTableFirstColumn {
-      add { m_AlreadyOnTableFirstColumn = value; }
+      add { m_AlreadyOnTableFirstColumn += value; }
       remove { m_AlreadyOnTableFirstColumn -= value; }
     }
 
     public event ContentUpdatedHandler AlreadyOnTableLastColumn {
-      add { m_AlreadyOnTableLastColumn = value; }
+      add { m_AlreadyOnTableLastColumn += value; }
       remove { m_AlreadyOnTableLastColumn -= value; }
     }
 
     public event ContentUpdatedHandler AlreadyOnTableFirst {
-      add { m_AlreadyOnTableFirst = value; }
+      add { m_AlreadyOnTableFirst += value; }
       remove { m_AlreadyOnTableFirst -= value; }
     }
 
     public event ContentUpdatedHandler AlreadyOnTableLast {
-      add { m_AlreadyOnTableLast = value; }
+      add { m_AlreadyOnTableLast += value; }
       remove { m_AlreadyOnTableLast -= value; }
     }
 
     public event ContentUpdatedHandler OnNextEquationLeafElement {
-      add { m_OnNextEquationLeafElement = value; }
+      add { m_OnNextEquationLeafElement += value; }
       remove { m_OnNextEquationLeafElement -= value; }
     }
 
     public event ContentUpdatedHandler OnPriorEquationLeafElement {
-      add { m_OnPriorEquationLeafElement = value; }
+      add { m_OnPriorEquationLeafElement += value; }
       remove { m_OnPriorEquationLeafElement -= value; }
     }
 
     public event ContentUpdatedHandler OnFirstEquationElement {
-      add { m_OnFirstEquationElement = value; }
+      add { m_OnFirstEquationElement += value; }
       remove { m_OnFirstEquationElement -= value; }
     }
 
     public event ContentUpdatedHandler OnLastEquationElement {
-      add { m_OnLastEquationElement = value; }
+      add { m_OnLastEquationElement += value; }
       remove { m_OnLastEquationElement -= value; }
     }
 
     public event ContentUpdatedHandler OnFirstEquationLeafElement {
-      add { m_OnFirstEquationLeafElement = value; }
+      add { m_OnFirstEquationLeafElement += value; }
       remove { m_OnFirstEquationLeafElement -= value; }
     }
 
     public event ContentUpdatedHandler OnLastEquationLeafElement {
-      add { m_OnLastEquationLeafElement = value; }
+      add { m_OnLastEquationLeafElement += value; }
       remove { m_OnLastEquationLeafElement -= value; }
     }
 
     public event ContentUpdatedHandler AlreadyOnFirstEquationElement {
-      add { m_AlreadyOnFirstEquationElement = value; }
+      add { m_AlreadyOnFirstEquationElement += value; }
       remove { m_AlreadyOnFirstEquationElement -= value; }
     }
 
     public event ContentUpdatedHandler AlreadyOnLastEquationElement {
-      add { m_AlreadyOnLastEquationElement = value; }
+      add { m_AlreadyOnLastEquationElement += value; }
       remove { m_AlreadyOnLastEquationElement -= value; }
     }
 
     public event ContentUpdatedHandler AlreadyOnFirstEquationLeafElement {
-      add { m_AlreadyOnFirstEquationLeafElement = value; }
+      add { m_AlreadyOnFirstEquationLeafElement += value; }
       remove { m_AlreadyOnFirstEquationLeafElement -= value; }
     }
 
     public event ContentUpdatedHandler AlreadyOnLastEquationLeafElement {
-      add { m_AlreadyOnLastEquationLeafElement = value; }
+      add { m_AlreadyOnLastEquationLeafElement += value; }
       remove { m_AlreadyOnLastEquationLeafElement -= value; }
     }
 
     public event ContentUpdatedHandler NoTableNavigationInEquationMode {
-      add { m_NoTableNavigationInEquationMode = value; }
+      add { m_NoTableNavigationInEquationMode += value; }
       remove { m_NoTableNavigationInEquationMode -= value; }
     }
 
     // ReSharper disable once InconsistentNaming
     public event ContentUpdatedHandler OnJumpedToElement {
-      add { m_OnJumpedToElement = value; }
+      add { m_OnJumpedToElement += value; }
       remove { m_OnJumpedToElement -= value; }
     }
 
 
     // Event name: OnNotInTable
     public event ContentUpdatedHandler NotInTable {
-      add { m_NotInTable = value; }
+      add { m_NotInTable += value; }
       remove { m_NotInTable -= value; }
     }
 
     // Event name: OnNavigationText
     public event NavigationTextHandler OnNavigationText {
-      add { m_OnNavigationText = value; }
+      add { m_OnNavigationText += value; }
       remove { m_OnNavigationText -= value; }
     }
 

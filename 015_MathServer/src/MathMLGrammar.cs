@@ -193,27 +193,28 @@ namespace MathServer
 			maybeInvisibles %= polyTerm > -(infixOperator > maybeInvisibles) > (endOfInput | -(any > -row));
 			row %= maybeInvisibles | ((any > -row) > endOfInput);
 
-			//**stacks and long division
+			//**stacks and long division (child grammars first: an action parser copies its tag; msgroup nests through a rule)
+			var stackChildren = new Rule<Element>();
+			msrow /= +(infixOperator | none[action.StackEmptyColumn] | number[action.StackNumber]);
+			mscarry /= number | none;
+			var mscarryParser = mscarry[action.StackCarry];	//mscarry occurs in mscarries
+			mscarries /= +(none[action.StackEmptyColumn] | mscarryParser | number[action.StackCarry]);
+			msgroup /= stackChildren;
+			mstack /= stackChildren;
 			var stackParser = mstack[action.Stack];
 			var msrowParser = msrow[action.StackRow];
 			var msgroupParser = msgroup[action.StackGroup];
 			var mslineParser = msline[action.StackLine];
 			var mscarriesParser = mscarries[action.StackCarries];
-			var mscarryParser = mscarry[action.StackCarry];	//mscarry occurs in mscarries
 
 			//these are legal children of mstack and msgroup
 			var stackChild = msgroupParser | msrowParser | mslineParser | mscarriesParser
 				| number[action.StackNumber][action.StackRow];  //needed to lift it to an mtr
+			stackChildren %= +stackChild;
 
-			msrow /= +(infixOperator | none[action.StackEmptyColumn] | number[action.StackNumber]);
-			mscarry /= number | none;
-			mscarries /= +(none[action.StackEmptyColumn] | mscarryParser | number[action.StackCarry]);
-			msgroup /= +stackChild;
-			mstack /= +stackChild;
-
-			var mlongdivParser = mlongdiv[action.LongDivision];
 			mlongdiv /= stackChild[action.Divisor] > (stackChild[action.Quotient] | none[action.EmptyQuotient])
 				> (+stackChild)[action.Dividend];
+			var mlongdivParser = mlongdiv[action.LongDivision];
 
 			var styledStack = (TagParser<Element>)"mstyle" / (stackParser | mlongdivParser);
 			var stackOrLongDivision = stackParser | mlongdivParser | styledStack;

@@ -27,7 +27,7 @@ namespace MathServer
                 flags &= ~StackInfoFlags.Column;
 
             if (flags == StackInfoFlags.None) return content;       // special case: no info wanted
-            if (flags == (StackInfoFlags.Column | StackInfoFlags.Row))
+            if ((flags & (StackInfoFlags.Column | StackInfoFlags.Row)) == (StackInfoFlags.Column | StackInfoFlags.Row))
                 return DescribeWithRowAndColumnInfo(element, content);
             if ((flags & StackInfoFlags.Column) == StackInfoFlags.Column)
                 return DescribeWithColumnInfo(element, content);

@@ -169,11 +169,11 @@ namespace MathServer {
     /// </summary>
     /// <returns>True if it successfully moved, false otherwise.</returns>
     public bool End() {
-      if(m_column + 1 == m_table.data.TableColumnCount) {
+      if(m_column + 1 == m_table[m_row].childCount) {
         Global.events.RaiseAlreadyOnTableLastColumnEvent();
         return false;
       }
-      m_column = m_table.data.TableColumnCount - 1;
+      m_column = m_table[m_row].childCount - 1;
       Global.events.RaiseOnTableLastColumnEvent();
       return true;
     }
@@ -201,12 +201,12 @@ namespace MathServer {
     /// false otherwise.</returns>
     public bool Last() {
       if(m_row + 1 == m_table.data.TableRowCount &&
-         m_column + 1 == m_table.data.TableColumnCount) {
+         m_column + 1 == m_table[m_row].childCount) {
         Global.events.RaiseAlreadyOnTableLastEvent();
         return false;
       }
-      m_column = m_table.data.TableColumnCount - 1;
       m_row = m_table.data.TableRowCount - 1;
+      m_column = m_table[m_row].childCount - 1;
       Global.events.RaiseOnTableLastEvent();
       return true;
     }

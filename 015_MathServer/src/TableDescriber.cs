@@ -86,7 +86,7 @@ namespace MathServer
             {
                 return content;
             }
-            if (flags == (TableInfoFlags.Column|TableInfoFlags.Row))
+            if ((flags & (TableInfoFlags.Column|TableInfoFlags.Row)) == (TableInfoFlags.Column|TableInfoFlags.Row))
             {
                 return DescribeWithRowAndColumnInfo(element, content);
             }
