@@ -12,13 +12,10 @@ namespace Examples
             {
                 case "log": return Log(input);
                 case "luis": return Luis(input);
-<<<<<<< HEAD
                 case "update": return Update(input);
                 case "voices": return Voices(input);
                 case "faces": return Faces(input);
-=======
                 case "math": return Math(input);
->>>>>>> p/math
                 default:
                     Console.Error.WriteLine("usage: examples <part> <input...>  (parts: see README)");
                     return 2;
