@@ -160,7 +160,7 @@ namespace GateManagerManaged
                 }
             }
 
-            if (localeChanged)
+            if (localeChanged && OperatingSystem.IsWindows())
             {
                 ReshowUI();
                 ReshowDiagUI();
@@ -174,11 +174,11 @@ namespace GateManagerManaged
         /// </summary>
         internal bool Destroy()
         {
-            _earlyAdopterProgramUIThread?.CloseWindow();
-            _earlyAdopterProgramUIThread = null;
-
-            _diagnosticUIThread?.CloseWindow();
-            _diagnosticUIThread = null;
+            // The UI thread types are WPF types: touch them only where the Windows desktop runtime is.
+            if (OperatingSystem.IsWindows())
+            {
+                CloseUIThreads();
+            }
 
             if (_taskQueryFeatureGateService != null)
             {
@@ -230,6 +230,15 @@ namespace GateManagerManaged
             _featureGateSettings = null;
 
             return true;
+        }
+
+        private void CloseUIThreads()
+        {
+            _earlyAdopterProgramUIThread?.CloseWindow();
+            _earlyAdopterProgramUIThread = null;
+
+            _diagnosticUIThread?.CloseWindow();
+            _diagnosticUIThread = null;
         }
 
         internal bool IsForProduct(string product, Version version)
