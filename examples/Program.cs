@@ -16,6 +16,7 @@ namespace Examples
                 case "voices": return Voices(input);
                 case "faces": return Faces(input);
                 case "math": return Math(input);
+                case "gates": return Gates(input);
                 default:
                     Console.Error.WriteLine("usage: examples <part> <input...>  (parts: see README)");
                     return 2;
