@@ -13,6 +13,7 @@ namespace Examples
                 case "log": return Log(input);
                 case "luis": return Luis(input);
                 case "gates": return Gates(input);
+                case "picturesmart": return PictureSmart(input);
                 default:
                     Console.Error.WriteLine("usage: examples <part> <input...>  (parts: see README)");
                     return 2;

@@ -87,7 +87,7 @@ namespace ImageRecognition
         {
             m_telemetry?.Submit(
                 "IRAnalyze",
-                ("Type", "watcher")
+                new[] { ("Type", "watcher") }
             );
         }
 

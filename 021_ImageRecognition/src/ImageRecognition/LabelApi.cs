@@ -142,7 +142,6 @@ namespace ImageRecognition
             if (disposing)
             {
                 _httpClient?.Dispose();
-                _highlightPen?.Dispose();
             }
         }
 

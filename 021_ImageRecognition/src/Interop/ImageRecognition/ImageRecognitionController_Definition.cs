@@ -1,3 +1,4 @@
+// Compiled as the part's own interop: the decompiler's TypeIdentifier (embedded-type) marks are dropped so other assemblies can use these types.
 namespace Interop.ImageRecognition
 {
 using System;
@@ -6,7 +7,7 @@ using System.Security;
 using System.Runtime.CompilerServices;
 
 
-	[ComImport, Guid("D23C3335-F370-4DD4-89BD-17C504FBB639"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown), TypeIdentifier]
+	[ComImport, Guid("D23C3335-F370-4DD4-89BD-17C504FBB639"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
 	public interface IImageRecognitionController
 	{
 		[MethodImpl(MethodImplOptions.InternalCall)]
@@ -19,33 +20,34 @@ using System.Runtime.CompilerServices;
 		void RegisterForNotifications([MarshalAs(UnmanagedType.Interface), In] IImageRecognitionNotification notification);
 	}
 
-	[ComImport, Guid("0000000C-0000-0000-C000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown), TypeIdentifier]
+	[ComImport, Guid("0000000C-0000-0000-C000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
 	public interface IStream : ISequentialStream
 	{
 		[MethodImpl(MethodImplOptions.InternalCall)]
 		void RemoteRead(out byte pv, [In] uint cb, out uint pcbRead);
 		
-		[SpecialName]
-		public sealed extern void _VtblGap1_1();
+		void _Write(); // slot holders: a "_VtblGap" method written in C# reserves no vtable slot
 		
 		[MethodImpl(MethodImplOptions.InternalCall)]
 		void RemoteSeek([In] _LARGE_INTEGER dlibMove, [In] uint dwOrigin, out _ULARGE_INTEGER plibNewPosition);
 		
-		[SpecialName]
-		public sealed extern void _VtblGap2_6();
+		void _SetSize();
+		void _CopyTo();
+		void _Commit();
+		void _Revert();
+		void _LockRegion();
+		void _UnlockRegion();
 		
 		[MethodImpl(MethodImplOptions.InternalCall)]
 		void Stat(out tagSTATSTG pstatstg, [In] uint grfStatFlag);
 	}
 
-	[TypeIdentifier("4CD80EFF-D51C-4BB9-9AEC-2882E8958DD7", "Interop.ImageRecognition.PSAILabelStatus")]
 	public enum PSAILabelStatus
 	{
 		PSAILabelStatus_OK,
 		PSAILabelStatus_Error
 	}
 
-	[TypeIdentifier("4CD80EFF-D51C-4BB9-9AEC-2882E8958DD7", "Interop.ImageRecognition.PSAgeGroup")]
 	public enum PSAgeGroup
 	{
 		PSAgeGroup_Child = 101,
@@ -54,21 +56,18 @@ using System.Runtime.CompilerServices;
 		PSAgeGroup_Unknown
 	}
 
-	[TypeIdentifier("4CD80EFF-D51C-4BB9-9AEC-2882E8958DD7", "Interop.ImageRecognition.PSChatStatus")]
 	public enum PSChatStatus
 	{
 		PSChatStatus_OK,
 		PSChatStatus_Error
 	}
 
-	[TypeIdentifier("4CD80EFF-D51C-4BB9-9AEC-2882E8958DD7", "Interop.ImageRecognition.PSRequestRoute")]
 	public enum PSRequestRoute
 	{
 		PSRequestRoute_WebAPI,
 		PSRequestRoute_FusionAI
 	}
 
-	[TypeIdentifier("4CD80EFF-D51C-4BB9-9AEC-2882E8958DD7", "Interop.ImageRecognition.PSServiceOptions")]
 	public enum PSServiceOptions
 	{
 		PSServiceOptions_Single = 0,
@@ -77,26 +76,26 @@ using System.Runtime.CompilerServices;
 		PSServiceOptions_Legacy = 4
 	}
 
-	[StructLayout(LayoutKind.Sequential, Pack = 4), TypeIdentifier("4CD80EFF-D51C-4BB9-9AEC-2882E8958DD7", "Interop.ImageRecognition._FILETIME")]
+	[StructLayout(LayoutKind.Sequential, Pack = 4)]
 	public struct _FILETIME
 	{
 		public uint dwLowDateTime;
 		public uint dwHighDateTime;
 	}
 
-	[StructLayout(LayoutKind.Sequential, Pack = 8), TypeIdentifier("4CD80EFF-D51C-4BB9-9AEC-2882E8958DD7", "Interop.ImageRecognition._LARGE_INTEGER")]
+	[StructLayout(LayoutKind.Sequential, Pack = 8)]
 	public struct _LARGE_INTEGER
 	{
 		public long QuadPart;
 	}
 
-	[StructLayout(LayoutKind.Sequential, Pack = 8), TypeIdentifier("4CD80EFF-D51C-4BB9-9AEC-2882E8958DD7", "Interop.ImageRecognition._ULARGE_INTEGER")]
+	[StructLayout(LayoutKind.Sequential, Pack = 8)]
 	public struct _ULARGE_INTEGER
 	{
 		public ulong QuadPart;
 	}
 
-	[StructLayout(LayoutKind.Sequential, Pack = 4), TypeIdentifier("4CD80EFF-D51C-4BB9-9AEC-2882E8958DD7", "Interop.ImageRecognition.tagRECT")]
+	[StructLayout(LayoutKind.Sequential, Pack = 4)]
 	public struct tagRECT
 	{
 		public int left;
@@ -105,7 +104,7 @@ using System.Runtime.CompilerServices;
 		public int bottom;
 	}
 
-	[StructLayout(LayoutKind.Sequential, Pack = 8), TypeIdentifier("4CD80EFF-D51C-4BB9-9AEC-2882E8958DD7", "Interop.ImageRecognition.tagSTATSTG")]
+	[StructLayout(LayoutKind.Sequential, Pack = 8)]
 	public struct tagSTATSTG
 	{
 		[MarshalAs(UnmanagedType.LPWStr)]
