@@ -30,8 +30,8 @@
         </xsl:if>
         <xsl:for-each select="Caption">
           <h2><loc:text>Caption</loc:text></h2>
-          <p><xsl:value-of select="ext:CleanupString(string(.))" disable-output-escaping="yes"/><xsl:text> (</xsl:text>
-            <loc:text>confidence</loc:text>&#160;<xsl:value-of select="format-number(@confidence * 100, '0')"/>%)</p>
+          <p><xsl:value-of select="ext:CleanupString(string(.))" disable-output-escaping="yes"/> (<loc:text>confidence</loc:text>&#160;<xsl:value-of
+            select="format-number(@confidence * 100, '0')"/>%)</p>
         </xsl:for-each>
         <xsl:if test="Tags/Tag">
           <h2><loc:text>Tags</loc:text></h2>

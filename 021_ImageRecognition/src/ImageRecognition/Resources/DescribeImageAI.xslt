@@ -47,9 +47,7 @@
                 <xsl:when test="$geminichat">gemini</xsl:when>
                 <xsl:otherwise>default</xsl:otherwise>
               </xsl:choose>
-            </xsl:attribute>
-            <loc:text>Ask a question about this picture</loc:text>
-          </p>
+            </xsl:attribute><loc:text>Ask a question about this picture</loc:text></p>
         </xsl:if>
         <img alt="" src="data:image/jpeg;base64,{$ourimage}"/>
         <xsl:if test="$debug = 1">
