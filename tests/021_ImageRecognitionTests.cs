@@ -55,13 +55,13 @@ namespace Tests
         }
 
         [Fact]
-        public void DescribeFile_Legacy_CaptionTagsLogoAndSmallImageWarning()
+        public void DescribeFile_Legacy_CaptionLogoAndSmallImageWarning()
         {
             string file = Picture("small.png", 40, 30);
             Commands.AnalyzeFileAsync(file, PSServiceOptions.PSServiceOptions_Legacy, "", "");
 
             string html = m_sink.NextResult();
-            Assert.Contains("a red landscape picture", html);
+            Assert.Matches("a red landscape picture \\(confidence.\\d+%\\)", html);
             Assert.Contains("data:image/png;base64,", html);
             Assert.Contains("This image is very small", html);
             Assert.Contains("PictureSmartWithSelectedFileCommon(&quot;" + file + "&quot;,5)", html);
