@@ -6,6 +6,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text.RegularExpressions;
+using GateManagerManaged;
 using ImageRecognition;
 using Interop.ImageRecognition;
 using PictureSmartService;
@@ -15,10 +16,11 @@ namespace Tests
 {
     /// <summary>Picture Smart (021): Controller created, configured and started as the screen reader does, with the
     /// Picture Smart feature gates on, against the web service stand-in on 127.0.0.1.</summary>
-    [Collection("GateManager")]
+    [Collection("FeatureGates")]
     public class Part_021_ImageRecognitionTests : IDisposable
     {
         private static readonly TimeSpan Wait = TimeSpan.FromSeconds(30);
+        private readonly GateTestFiles m_gates;
         private readonly string m_dir = Directory.CreateTempSubdirectory("ps021").FullName;
         private readonly PictureSmartServer m_server;
         private readonly Sink m_sink = new Sink();
@@ -26,7 +28,9 @@ namespace Tests
 
         public Part_021_ImageRecognitionTests()
         {
-            P021Gates.On();
+            m_gates = new GateTestFiles("{\"JAWS.PictureSmartAI\":true,\"JAWS.PictureSmartChat\":true,\"JAWS.PictureSmartGeminiChat\":true}", "JAWS");
+            m_gates.Config("JAWS", true); // the JAWS settings files go at the end; none now, so Init waits for the flags
+            File.Delete(FeatureGateSettingsFactory.GetSettingsFilePath("JAWS", new Version(1, 0), true));
             m_server = new PictureSmartServer(FreePort(), "20.0");
             m_server.Start();
         }
@@ -37,6 +41,7 @@ namespace Tests
                 ((IImageRecognitionController)m_controller).Done();
             m_server.Dispose();
             Directory.Delete(m_dir, true);
+            m_gates.Dispose();
         }
 
         [Fact]
@@ -173,6 +178,8 @@ namespace Tests
                     bitmap.Save(file, ImageFormat.Png);
 
                 Assert.Contains("mostly <strong>red</strong>", m_sink.NextResult());
+                Assert.Contains(m_gates.TelemetryLines(), line => line.GetProperty("DataPoint").GetString() == "IRAnalyze"
+                    && line.GetProperty("Attributes").GetProperty("Type").GetString() == "watcher");
             }
             finally
             {
@@ -269,36 +276,6 @@ namespace Tests
         {
             if (OperatingSystem.IsLinux() && string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY")))
                 Skip = "needs an X display (xvfb-run): the label job captures the screen";
-        }
-    }
-
-    /// <summary>The Picture Smart feature gates on: the JAWS gate manager's flag service (the LaunchDarkly stand-in) reads
-    /// a flag file made here; waits until the gate manager reports them on (it keeps the last states it got).</summary>
-    internal static class P021Gates
-    {
-        private static bool s_on;
-
-        public static void On()
-        {
-            lock (typeof(P021Gates))
-            {
-                if (s_on)
-                    return;
-                string dir = Directory.CreateTempSubdirectory("ps021gates").FullName;
-                string flags = Path.Combine(dir, "flags.json"), services = Path.Combine(dir, "services.json");
-                File.WriteAllText(flags, "{\"flagValues\": {\"JAWS.PictureSmartAI\": true, \"JAWS.PictureSmartChat\": true, \"JAWS.PictureSmartGeminiChat\": true}}");
-                File.WriteAllText(services, "{\"Production\": {\"FeatureGatesServices\": [{\"Product\": \"JAWS\", \"ServiceName\": \"LaunchDarkly\", \"MobileKey\": \"mob-ps021\"}]}}");
-                Environment.SetEnvironmentVariable("LAUNCHDARKLY_FLAG_FILE", flags);
-                Environment.SetEnvironmentVariable("SERVICE_DEFINITIONS_FILE", services);
-                DateTime until = DateTime.UtcNow.AddSeconds(20);
-                while (!s_on)
-                {
-                    using (var gates = new GateManagerClient.JAWSFeatureGatesHelper())
-                        s_on = gates.IsFeatureEnabled("JAWS.PictureSmartAI") && gates.IsFeatureEnabled("JAWS.PictureSmartChat");
-                    Assert.True(s_on || DateTime.UtcNow < until, "the Picture Smart gates did not come on");
-                    System.Threading.Thread.Sleep(s_on ? 0 : 250);
-                }
-            }
         }
     }
 }
