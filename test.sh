@@ -7,7 +7,10 @@ export DOTNET_CLI_TELEMETRY_OPTOUT=1 DOTNET_NOLOGO=1
 dotnet restore ClientApps.sln
 dotnet build ClientApps.sln --no-restore -c Debug
 log=$(mktemp)
-dotnet test tests/Tests.csproj --no-build -c Debug | tee "$log"
+# Picture Smart (021) draws with libgdiplus, which crashes a process that has OpenCV's native library (008, 016) loaded:
+# its tests run in a process of their own, under Xvfb since an AI label captures the screen.
+dotnet test tests/Tests.csproj --no-build -c Debug --filter "FullyQualifiedName!~Part_021_" | tee "$log"
+xvfb-run -a dotnet test tests/Tests.csproj --no-build -c Debug --filter "FullyQualifiedName~Part_021_" | tee -a "$log"
 packages=$(dotnet nuget locals global-packages --list | sed 's/^global-packages: //')
 xvfb-run -a mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" tests/WinForms/bin/Debug/net48/WinFormsTests.dll | tee -a "$log"
 # One closing line for both runners.

@@ -16,6 +16,8 @@ namespace Tests
 {
     // The view models and services as App joins them (AppServices); the tests answer the windows' messages.
     // Only the screen reader's window (WM_COPYDATA) is replaced, by a recorder.
+    // Its telemetry goes to the file that the feature-gate tests point the telemetry client at: not at the same time.
+    [Collection("FeatureGates")]
     public class P022NotificationViewerTests : IDisposable
     {
         private sealed class JawsRecorder : IJawsCommunicator
