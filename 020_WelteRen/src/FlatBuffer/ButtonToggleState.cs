@@ -1,0 +1,11 @@
+namespace WelteRen {
+
+public enum ButtonToggleState : int
+{
+  None = 0,
+  On = 1,
+  Off = 2,
+};
+
+
+}

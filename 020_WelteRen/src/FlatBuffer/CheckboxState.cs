@@ -1,0 +1,11 @@
+namespace WelteRen {
+
+public enum CheckboxState : int
+{
+  NotChecked = 0,
+  Checked = 1,
+  Mixed = 2,
+};
+
+
+}

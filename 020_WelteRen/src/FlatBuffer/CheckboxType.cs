@@ -1,0 +1,9 @@
+namespace WelteRen {
+
+public enum CheckboxType : int
+{
+  Normal = 0,
+};
+
+
+}

@@ -1,0 +1,10 @@
+namespace WelteRen {
+
+[System.FlagsAttribute]
+public enum EditState : int
+{
+  Mandatory = 1,
+};
+
+
+}

@@ -1,0 +1,10 @@
+namespace WelteRen {
+
+public enum EditType : int
+{
+  Plaintext = 0,
+  Password = 1,
+};
+
+
+}

@@ -1,0 +1,33 @@
+namespace WelteRen.FlatBuffer {
+using global::System;
+using global::System.Collections.Generic;
+using global::Google.FlatBuffers;
+
+public struct Menu : IFlatbufferObject
+{
+  private Table __p;
+  public ByteBuffer ByteBuffer { get { return __p.bb; } }
+  public static void ValidateVersion() { FlatBufferConstants.FLATBUFFERS_25_2_10(); }
+  public static Menu GetRootAsMenu(ByteBuffer _bb) { return GetRootAsMenu(_bb, new Menu()); }
+  public static Menu GetRootAsMenu(ByteBuffer _bb, Menu obj) { return (obj.__assign(_bb.GetInt(_bb.Position) + _bb.Position, _bb)); }
+  public void __init(int _i, ByteBuffer _bb) { __p = new Table(_i, _bb); }
+  public Menu __assign(int _i, ByteBuffer _bb) { __init(_i, _bb); return this; }
+
+  public static void StartMenu(FlatBufferBuilder builder) { builder.StartTable(1); }
+  public static Offset<Menu> EndMenu(FlatBufferBuilder builder) {
+    int o = builder.EndTable();
+    return new Offset<Menu>(o);
+  }
+}
+
+
+static public class MenuVerify
+{
+  static public bool Verify(Google.FlatBuffers.Verifier verifier, uint tablePos)
+  {
+    return verifier.VerifyTableStart(tablePos)
+      && verifier.VerifyTableEnd(tablePos);
+  }
+}
+
+}

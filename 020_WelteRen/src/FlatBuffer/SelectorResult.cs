@@ -1,0 +1,10 @@
+namespace WelteRen {
+
+public enum SelectorResult : int
+{
+  SliceStart = 0,
+  SliceEnd = 1,
+};
+
+
+}

@@ -1,0 +1,55 @@
+namespace WelteRen.FlatBuffer {
+using global::System;
+using global::System.Collections.Generic;
+using global::Google.FlatBuffers;
+
+public struct Spinner : IFlatbufferObject
+{
+  private Table __p;
+  public ByteBuffer ByteBuffer { get { return __p.bb; } }
+  public static void ValidateVersion() { FlatBufferConstants.FLATBUFFERS_25_2_10(); }
+  public static Spinner GetRootAsSpinner(ByteBuffer _bb) { return GetRootAsSpinner(_bb, new Spinner()); }
+  public static Spinner GetRootAsSpinner(ByteBuffer _bb, Spinner obj) { return (obj.__assign(_bb.GetInt(_bb.Position) + _bb.Position, _bb)); }
+  public void __init(int _i, ByteBuffer _bb) { __p = new Table(_i, _bb); }
+  public Spinner __assign(int _i, ByteBuffer _bb) { __init(_i, _bb); return this; }
+
+  public string Label { get { int o = __p.__offset(4); return o != 0 ? __p.__string(o + __p.bb_pos) : null; } }
+#if ENABLE_SPAN_T
+  public Span<byte> GetLabelBytes() { return __p.__vector_as_span<byte>(4, 1); }
+#else
+  public ArraySegment<byte>? GetLabelBytes() { return __p.__vector_as_arraysegment(4); }
+#endif
+  public byte[] GetLabelArray() { return __p.__vector_as_array<byte>(4); }
+  public CommonControlProperties? ControlProperties { get { int o = __p.__offset(6); return o != 0 ? (CommonControlProperties?)(new CommonControlProperties()).__assign(__p.__indirect(o + __p.bb_pos), __p.bb) : null; } }
+
+  public static Offset<Spinner> CreateSpinner(FlatBufferBuilder builder,
+      StringOffset LabelOffset = default(StringOffset),
+      Offset<CommonControlProperties> ControlPropertiesOffset = default(Offset<CommonControlProperties>)) {
+    builder.StartTable(2);
+    Spinner.AddControlProperties(builder, ControlPropertiesOffset);
+    Spinner.AddLabel(builder, LabelOffset);
+    return Spinner.EndSpinner(builder);
+  }
+
+  public static void StartSpinner(FlatBufferBuilder builder) { builder.StartTable(2); }
+  public static void AddLabel(FlatBufferBuilder builder, StringOffset labelOffset) { builder.AddOffset(0, labelOffset.Value, 0); }
+  public static void AddControlProperties(FlatBufferBuilder builder, Offset<CommonControlProperties> controlPropertiesOffset) { builder.AddOffset(1, controlPropertiesOffset.Value, 0); }
+  public static Offset<Spinner> EndSpinner(FlatBufferBuilder builder) {
+    int o = builder.EndTable();
+    return new Offset<Spinner>(o);
+  }
+}
+
+
+static public class SpinnerVerify
+{
+  static public bool Verify(Google.FlatBuffers.Verifier verifier, uint tablePos)
+  {
+    return verifier.VerifyTableStart(tablePos)
+      && verifier.VerifyString(tablePos, 4 /*Label*/, false)
+      && verifier.VerifyTable(tablePos, 6 /*ControlProperties*/, CommonControlPropertiesVerify.Verify, false)
+      && verifier.VerifyTableEnd(tablePos);
+  }
+}
+
+}
