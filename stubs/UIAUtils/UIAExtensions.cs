@@ -112,6 +112,15 @@ namespace UIAExtensions
             return true;
         }
 
+        /// <summary>UIA's right click: shows the element's context menu; false when the element cannot.</summary>
+        public static bool RightClick(this IUIAutomationElement element)
+        {
+            if (element is not IUIAutomationElement3 element3)
+                return false;
+            element3.ShowContextMenu();
+            return true;
+        }
+
         public static IUIAutomationTextPattern FindTextPattern(this IUIAutomationElement element) =>
             element.GetCurrentPattern((int)UIAPatternID.Text) as IUIAutomationTextPattern;
 
