@@ -52,13 +52,14 @@ namespace UIAExtensions
         public static dynamic GetCachedPattern(this IUIAutomationElement element, UIAPatternID pattern) => element.GetCachedPattern((int)pattern);
         public static dynamic GetCachedPropertyValue(this IUIAutomationElement element, UIAPropertyID property) => element.GetCachedPropertyValue((int)property);
 
+        // An element read without a cache request (or without this id in it) fails the cached read: E_INVALIDARG.
         internal static object CachedOrCurrentPattern(IUIAutomationElement element, UIAPatternID pattern)
         {
             try
             {
                 return element.GetCachedPattern((int)pattern);
             }
-            catch (COMException)
+            catch (Exception e) when (e is COMException || e is ArgumentException)
             {
                 return element.GetCurrentPattern((int)pattern);
             }
@@ -71,7 +72,7 @@ namespace UIAExtensions
             {
                 value = element.GetCachedPropertyValue((int)property);
             }
-            catch (COMException)
+            catch (Exception e) when (e is COMException || e is ArgumentException)
             {
                 value = element.GetCurrentPropertyValue((int)property);
             }
@@ -86,7 +87,7 @@ namespace UIAExtensions
         /// <summary>Whether the element's cached ARIA properties give it an aria-label ("label=...;").</summary>
         public static bool CachedHasAriaLabel(this IUIAutomationElement element)
         {
-            string aria = (element as IUIAutomationElement3)?.CachedAriaProperties ?? element.CachedAriaProperties;
+            string aria = element.CachedAriaProperties;
             if (string.IsNullOrEmpty(aria))
                 return false;
             foreach (var pair in aria.Split(';'))
