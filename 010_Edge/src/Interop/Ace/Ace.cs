@@ -10,8 +10,6 @@ namespace Interop.Ace
         Ace_CursorJawsUIA,
         Ace_CursorInvisibleUIA,
         Ace_CursorVirtualUIA,
-        Ace_CursorUIAControlView,
-        Ace_CursorRawElement,
     }
     [TypeIdentifier("7604359E-B3FC-42DD-B8FB-4F23CFA201EA", "Interop.Ace.Ace_Direction")]
     public enum Ace_Direction
