@@ -18,6 +18,7 @@ namespace Examples
                 case "math": return Math(input);
                 case "gates": return Gates(input);
                 case "picturesmart": return PictureSmart(input);
+                case "welteren": return Welteren(input);
                 default:
                     Console.Error.WriteLine("usage: examples <part> <input...>  (parts: see README)");
                     return 2;
