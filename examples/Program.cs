@@ -12,6 +12,7 @@ namespace Examples
             {
                 case "log": return Log(input);
                 case "luis": return Luis(input);
+                case "intent": return Intent(input);
                 default:
                     Console.Error.WriteLine("usage: examples <part> <input...>  (parts: see README)");
                     return 2;

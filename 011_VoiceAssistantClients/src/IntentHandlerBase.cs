@@ -19,7 +19,7 @@ namespace VoiceAssistant.Clients
 		public abstract IReadOnlyList<string> Entities { get; }
 		public bool PrioritizeTargetClient { get => false; }
 
-		protected static List<string> EnumToStrings(Type? enumType)
+		protected static List<string> EnumToStrings(Type? enumType = null)
 		{
 			List<string> values = new List<string>();
 			if (enumType != null)

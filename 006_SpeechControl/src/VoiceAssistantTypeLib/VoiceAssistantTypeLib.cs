@@ -8,7 +8,7 @@ namespace VoiceAssistantTypeLib
     [System.Runtime.InteropServices.ComImportAttribute()]
     [System.Runtime.InteropServices.GuidAttribute("95A6F533-1913-4DDF-81E1-A3E22CA19636")]
     [System.Runtime.InteropServices.InterfaceTypeAttribute(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIUnknown)]
-    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
+    [TypeIdentifierAttribute()]
     public interface IMicrophonesCollection
     {
         
@@ -20,7 +20,7 @@ namespace VoiceAssistantTypeLib
     [System.Runtime.InteropServices.ComImportAttribute()]
     [System.Runtime.InteropServices.GuidAttribute("EB1A1196-CD58-447B-98D5-76903590DE52")]
     [System.Runtime.InteropServices.InterfaceTypeAttribute(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIUnknown)]
-    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
+    [TypeIdentifierAttribute()]
     public interface IMicrophone
     {
         
@@ -36,7 +36,7 @@ namespace VoiceAssistantTypeLib
     [System.Runtime.InteropServices.ComImportAttribute()]
     [System.Runtime.InteropServices.GuidAttribute("D936B07E-F02F-49CF-BDC1-B960CE6FD0B4")]
     [System.Runtime.InteropServices.InterfaceTypeAttribute(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIUnknown)]
-    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
+    [TypeIdentifierAttribute()]
     public interface ICanceledEventArgs : VoiceAssistantTypeLib.IEventArgs
     {
         
@@ -46,7 +46,7 @@ namespace VoiceAssistantTypeLib
     [System.Runtime.InteropServices.ComImportAttribute()]
     [System.Runtime.InteropServices.GuidAttribute("8A0BFB5B-7B2F-45D5-93BC-604E712C687E")]
     [System.Runtime.InteropServices.InterfaceTypeAttribute(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIUnknown)]
-    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
+    [TypeIdentifierAttribute()]
     public interface ISpeechRecognizingEventArgs : VoiceAssistantTypeLib.IEventArgs
     {
         
@@ -56,14 +56,14 @@ namespace VoiceAssistantTypeLib
     [System.Runtime.InteropServices.ComImportAttribute()]
     [System.Runtime.InteropServices.GuidAttribute("F3660956-4B8A-4CFA-AD63-D04DCBD11533")]
     [System.Runtime.InteropServices.InterfaceTypeAttribute(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIUnknown)]
-    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
+    [TypeIdentifierAttribute()]
     public interface ISpeechRecognizedEventArgs : VoiceAssistantTypeLib.IEventArgs
     {
         
         void GetRecognizedText([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.BStr)] out string recognizedText);
     }
     
-    [System.Runtime.InteropServices.TypeIdentifierAttribute("2984CE0E-2297-45C2-9A0A-E8DDB0C628EB", "VoiceAssistantTypeLib.CancellationErrorCodes")]
+    [TypeIdentifierAttribute("2984CE0E-2297-45C2-9A0A-E8DDB0C628EB", "VoiceAssistantTypeLib.CancellationErrorCodes")]
     public enum CancellationErrorCodes
     {
         

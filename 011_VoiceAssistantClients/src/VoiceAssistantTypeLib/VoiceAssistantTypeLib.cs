@@ -158,7 +158,10 @@ namespace VoiceAssistantTypeLib {
 		JAWSProcessTargetAction_StopOCR,
 		JAWSProcessTargetAction_StartOCR,
 		JAWSProcessTargetAction_Describe,
-		JAWSProcessTargetAction_What
+		JAWSProcessTargetAction_What,
+		JAWSProcessTargetAction_StartFeature,
+		JAWSProcessTargetAction_StopFeature,
+		JAWSProcessTargetAction_PauseFeature
 	}
 
 	[TypeIdentifier("2984CE0E-2297-45C2-9A0A-E8DDB0C628EB", "VoiceAssistantTypeLib.MultipleMonitorModes")]

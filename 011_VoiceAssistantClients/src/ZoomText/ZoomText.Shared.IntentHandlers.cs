@@ -1,11 +1,8 @@
-using CommonClient;
 using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Threading.Tasks;
 using VoiceAssistant;
-using VoiceAssistant.Connection;
-using VoiceAssistant.VoiceCommand;
 using VoiceAssistantTypeLib;
 
 namespace VoiceAssistant.Clients.ZoomText
