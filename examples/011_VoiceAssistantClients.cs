@@ -29,15 +29,24 @@ namespace Examples
         /// <summary>The host's side: a JAWS intent sink that prints each call.</summary>
         internal class PrintingJAWSClient : IJAWSEvents2
         {
-            public void None() => Console.WriteLine("JAWS.None()");
-            public void Help(HelpTopics helpTopic) => Console.WriteLine($"JAWS.Help({helpTopic})");
-            public void SetVoiceRate(uint rate) => Console.WriteLine($"JAWS.SetVoiceRate({rate})");
-            public void ExecuteCommand(JAWSExecuteCmds cmd) => Console.WriteLine($"JAWS.ExecuteCommand({cmd})");
-            public void EnableFeature(JAWSEnable enable, JAWSFeature feature) => Console.WriteLine($"JAWS.EnableFeature({enable}, {feature})");
-            public void Navigate(JAWSNavigateDirection direction, JAWSNavigateElement element) => Console.WriteLine($"JAWS.Navigate({direction}, {element})");
-            public void ProcessTarget(JAWSFeature feature, JAWSFeatureTarget target, int start) => Console.WriteLine($"JAWS.ProcessTarget({feature}, {target}, {start})");
+            /// <summary>Set once the client got a call.</summary>
+            public System.Threading.ManualResetEventSlim Called { get; } = new System.Threading.ManualResetEventSlim();
+
+            private void Print(string call)
+            {
+                Console.WriteLine("JAWS." + call);
+                Called.Set();
+            }
+
+            public void None() => Print("None()");
+            public void Help(HelpTopics helpTopic) => Print($"Help({helpTopic})");
+            public void SetVoiceRate(uint rate) => Print($"SetVoiceRate({rate})");
+            public void ExecuteCommand(JAWSExecuteCmds cmd) => Print($"ExecuteCommand({cmd})");
+            public void EnableFeature(JAWSEnable enable, JAWSFeature feature) => Print($"EnableFeature({enable}, {feature})");
+            public void Navigate(JAWSNavigateDirection direction, JAWSNavigateElement element) => Print($"Navigate({direction}, {element})");
+            public void ProcessTarget(JAWSFeature feature, JAWSFeatureTarget target, int start) => Print($"ProcessTarget({feature}, {target}, {start})");
             public void _VtblGap1_7() { }
-            public void ProcessTarget2(JAWSProcessTargetAction action, JAWSFeatureTarget target) => Console.WriteLine($"JAWS.ProcessTarget2({action}, {target})");
+            public void ProcessTarget2(JAWSProcessTargetAction action, JAWSFeatureTarget target) => Print($"ProcessTarget2({action}, {target})");
         }
     }
 }

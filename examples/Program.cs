@@ -13,6 +13,7 @@ namespace Examples
                 case "log": return Log(input);
                 case "luis": return Luis(input);
                 case "intent": return Intent(input);
+                case "voice": return Voice(input);
                 default:
                     Console.Error.WriteLine("usage: examples <part> <input...>  (parts: see README)");
                     return 2;

@@ -145,7 +145,7 @@ public class VoiceAssistant : ReferenceCountedObject, System.IDisposable, IVoice
     #region Internal Methods
     private void InternalEnableVoiceAssistant()
     {
-        EnableKeywordAndSpeechConnection(DiagnosticRecord.RunReason.EnableVoiceAssistant);
+        EnableKeywordAndSpeechConnection(DiagnosticRecord.RunReason.EnabledChanged);
     }
 
     private void InternalDisableVoiceAssistant()
@@ -155,7 +155,7 @@ public class VoiceAssistant : ReferenceCountedObject, System.IDisposable, IVoice
 
     private void InternalEnableWakeWord()
     {
-        GatherAndOutputDiagnostic(DiagnosticRecord.RunReason.EnableWakeWordRecognition);
+        GatherAndOutputDiagnostic(DiagnosticRecord.RunReason.WakeWordEnabledChanged);
 
         StartKeywordRecognition();
         _powerSettings.DisplayEvent += new DisplayPowerEventDelegate(OnDisplayEvent);
@@ -686,7 +686,7 @@ public class VoiceAssistant : ReferenceCountedObject, System.IDisposable, IVoice
                     {
                         await System.Threading.Tasks.Task.Run(() =>
                         {
-                            ResetKeywordAndSpeechConnectionWithErrorHandling(DiagnosticRecord.RunReason.ResetForAnyDeviceChange);
+                            ResetKeywordAndSpeechConnectionWithErrorHandling(DiagnosticRecord.RunReason.MicrophoneChanged);
                         }).ConfigureAwait(false);
                     }
                 }
@@ -695,7 +695,7 @@ public class VoiceAssistant : ReferenceCountedObject, System.IDisposable, IVoice
             {
                 await System.Threading.Tasks.Task.Run(() =>
                 {
-                    ResetKeywordAndSpeechConnectionWithErrorHandling(DiagnosticRecord.RunReason.ResetForAnyDeviceChange);
+                    ResetKeywordAndSpeechConnectionWithErrorHandling(DiagnosticRecord.RunReason.MicrophoneChanged);
                 }).ConfigureAwait(false);
             }
         }
@@ -710,7 +710,7 @@ public class VoiceAssistant : ReferenceCountedObject, System.IDisposable, IVoice
             {
                 await System.Threading.Tasks.Task.Run(() =>
                 {
-                    ResetKeywordAndSpeechConnectionWithErrorHandling(DiagnosticRecord.RunReason.ResetForAnyDeviceChange);
+                    ResetKeywordAndSpeechConnectionWithErrorHandling(DiagnosticRecord.RunReason.MicrophoneChanged);
                 }).ConfigureAwait(false);
             }
         }
@@ -726,7 +726,7 @@ public class VoiceAssistant : ReferenceCountedObject, System.IDisposable, IVoice
         // Raise event to notify client.
         if (_speechControlEventHandler != null)
         {
-            var error = e?.Error ?? CancellationErrors.eRecognitionFailure;
+            var error = e?.Error ?? CancellationErrors.RuntimeError;
             var eventArg = new EventArgs.CanceledEventArgs(error);
             _eventHelper?.InvokeAsync(() => _speechControlEventHandler.WakeWordRecognitionCanceled(eventArg));
         }
@@ -807,7 +807,7 @@ public class VoiceAssistant : ReferenceCountedObject, System.IDisposable, IVoice
         // Raise event to notify the client.
         if (_speechControlEventHandler != null)
         {
-            var error = e?.Error ?? CancellationErrors.eRecognitionFailure;
+            var error = e?.Error ?? CancellationErrors.RuntimeError;
             var eventArg = new EventArgs.CanceledEventArgs(error);
             _eventHelper?.InvokeAsync(() => _speechControlEventHandler.SpeechRecognitionCanceled(eventArg));
         }
@@ -937,7 +937,7 @@ public class VoiceAssistant : ReferenceCountedObject, System.IDisposable, IVoice
         // Raise event to notify the client.
         if (_speechControlEventHandler != null)
         {
-            var error = e?.Error ?? CancellationErrors.eRecognitionFailure;
+            var error = e?.Error ?? CancellationErrors.RuntimeError;
             var eventArg = new EventArgs.CanceledEventArgs(error);
             _eventHelper?.InvokeAsync(() => _speechControlEventHandler.LanguageRecognitionCanceled(eventArg));
         }
@@ -1028,11 +1028,11 @@ public class VoiceAssistant : ReferenceCountedObject, System.IDisposable, IVoice
         _productName = null;
         switch (productValue)
         {
-            case VoiceAssistantProducts.VoiceAssistantProducts_JAWS:
+            case VoiceAssistantProducts.VoiceAssistantProducts_JAWS_Standalone:
             case VoiceAssistantProducts.VoiceAssistantProducts_JAWS_For_Fusion:
                 _productName = "JAWS";
                 break;
-            case VoiceAssistantProducts.VoiceAssistantProducts_ZoomText:
+            case VoiceAssistantProducts.VoiceAssistantProducts_ZoomText_Standalone:
             case VoiceAssistantProducts.VoiceAssistantProducts_ZoomText_For_Fusion:
                 _productName = "ZoomText";
                 break;

@@ -6,7 +6,7 @@ namespace SpeechControl.EventArgs;
 /// Provides a base event args type to represent information relevant for an event that has no associated event args. 
 /// </summary>
 /// <remarks>Not to be confused with the Empty event arg singleton.</remarks>
-public class EmptyEventArgs : System.EventArgs
+public class EmptyEventArgs : System.EventArgs, VoiceAssistantTypeLib.IEventArgs
 {
     /// <summary>
     /// Initializes a new empty event args instance.

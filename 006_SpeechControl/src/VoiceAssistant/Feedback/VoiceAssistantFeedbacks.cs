@@ -64,7 +64,7 @@ namespace VoiceAssistant.Feedback
 
         public static void OnWakeWordRecognitionCanceled(IVoiceAssistant voiceAssistant, RecognitionCanceledEventArgs e)
         {
-            if(e.Error == CancellationErrors.None) {
+            if(e.Error == CancellationErrors.NoError) {
                 return;
             }
             foreach (var item in GetAllFeedbacks())
@@ -98,7 +98,7 @@ namespace VoiceAssistant.Feedback
             foreach (var item in GetAllFeedbacks())
             {
                 item.Value.HideVisualFeedback();
-                if (e.Error != CancellationErrors.None && voiceAssistant == item.Key)
+                if (e.Error != CancellationErrors.NoError && voiceAssistant == item.Key)
                 {
                     item.Value.Play(AudioFeedbackTypes.RecognitionFailed);
                 }
