@@ -14,6 +14,7 @@ namespace Examples
                 case "luis": return Luis(input);
                 case "intent": return Intent(input);
                 case "voice": return Voice(input);
+                case "gates": return Gates(input);
                 default:
                     Console.Error.WriteLine("usage: examples <part> <input...>  (parts: see README)");
                     return 2;
