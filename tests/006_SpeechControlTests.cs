@@ -11,18 +11,17 @@ using Xunit;
 namespace Tests
 {
     /// <summary>The Voice Assistant server driven as a host (JAWS, ZoomText) drives it through IVoiceAssistant.</summary>
-    [Collection("VoiceAssistantClients")]
-    public class P006SpeechControlTests
+    /// <remarks>One at a time with the gate manager tests: the telemetry client, the gate manager factory and
+    /// VoiceAssistantClients.Instance are one per process, and the settings folders are process environment.</remarks>
+    [Collection("FeatureGates")]
+    public class P006SpeechControlTests : IDisposable
     {
         private static readonly string Root = Path.Combine(Path.GetTempPath(), "P006SpeechControl-" + Guid.NewGuid().ToString("N"));
         private static readonly Mutex ClientMutex;
 
         static P006SpeechControlTests()
         {
-            // Settings, history and diagnostics go to ApplicationData; telemetry to its file; patterns and wake words are settings.
             Directory.CreateDirectory(Path.Combine(Root, "config"));
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "config"));
-            Environment.SetEnvironmentVariable("MANAGED_TELEMETRY_FILE", Path.Combine(Root, "telemetry.jsonl"));
             var patterns = Path.Combine(Root, "patterns.txt");
             File.WriteAllLines(patterns, new[]
             {
@@ -34,6 +33,21 @@ namespace Tests
             AppContext.SetData("Recognition.Keywords", "Hey JAWS; Hey Fusion");
             // A host holds the client mutex while it uses the server; without one the server ends its process.
             ClientMutex = new Mutex(false, SpeechControlConstants.SpeechControlConstants.ClientMutexName);
+        }
+
+        private readonly string _configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+
+        public P006SpeechControlTests()
+        {
+            // Settings, history and diagnostics go to ApplicationData (XDG_CONFIG_HOME here), telemetry to its file.
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "config"));
+            Environment.SetEnvironmentVariable("MANAGED_TELEMETRY_FILE", Path.Combine(Root, "telemetry.jsonl"));
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _configHome);
+            Environment.SetEnvironmentVariable("MANAGED_TELEMETRY_FILE", null);
         }
 
         private class InitData : IVoiceAssistantInitData

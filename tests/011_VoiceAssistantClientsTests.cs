@@ -78,11 +78,8 @@ namespace Tests
         public void ToggleFreezeView(int freezeViewIndex) => Calls.Add($"ToggleFreezeView({freezeViewIndex})");
     }
 
-    /// <summary>VoiceAssistantClients.Instance is one per process: its tests (011, 006) run one at a time.</summary>
-    [CollectionDefinition("VoiceAssistantClients")]
-    public class VoiceAssistantClientsCollection { }
-
-    [Collection("VoiceAssistantClients")]
+    /// <summary>VoiceAssistantClients.Instance is one per process: its tests run one at a time with 006's (in the gate manager tests' collection).</summary>
+    [Collection("FeatureGates")]
     public class P011VoiceAssistantClientsTests
     {
         private class Callbacks : IIntentHandlerCallbacks
