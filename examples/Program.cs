@@ -16,6 +16,8 @@ namespace Examples
                 case "voices": return Voices(input);
                 case "faces": return Faces(input);
                 case "math": return Math(input);
+                case "intent": return Intent(input);
+                case "voice": return Voice(input);
                 case "gates": return Gates(input);
                 case "picturesmart": return PictureSmart(input);
                 case "welteren": return Welteren(input);
