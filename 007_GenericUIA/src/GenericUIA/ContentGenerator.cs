@@ -125,11 +125,11 @@ namespace GenericUIA
             switch (toggleState)
             {
                 case Interop.UIAutomation.ToggleState.ToggleState_Indeterminate:
-                    return ButtonToggleState.ButtonToggleState_Indeterminate;
+                    return ButtonToggleState.None;
                 case Interop.UIAutomation.ToggleState.ToggleState_On:
-                    return ButtonToggleState.ButtonToggleState_On;
+                    return ButtonToggleState.On;
                 case Interop.UIAutomation.ToggleState.ToggleState_Off:
-                    return ButtonToggleState.ButtonToggleState_Off;
+                    return ButtonToggleState.Off;
             }
 
             throw new Exception("ConvertUIAToggleStateToWelteRenButtonToggleState expected a known UIA ToggleState");
@@ -139,11 +139,11 @@ namespace GenericUIA
             switch (toggleState)
             {
                 case Interop.UIAutomation.ToggleState.ToggleState_Indeterminate:
-                    return CheckboxState.CheckboxState_Mixed;
+                    return CheckboxState.Mixed;
                 case Interop.UIAutomation.ToggleState.ToggleState_On:
-                    return CheckboxState.CheckboxState_Checked;
+                    return CheckboxState.Checked;
                 case Interop.UIAutomation.ToggleState.ToggleState_Off:
-                    return CheckboxState.CheckboxState_NotChecked;
+                    return CheckboxState.NotChecked;
             }
 
             throw new Exception("ConvertUIAToggleStateToWelteRenCheckboxState expected a known UIA ToggleState");
@@ -155,7 +155,7 @@ namespace GenericUIA
                 throw new Exception("GetButtonToggleState expected 'element' not to be null");
 
             if(element.GetCachedPattern(UIAPattern.Toggle) is not Interop.UIAutomation.IUIAutomationTogglePattern togglePattern)
-                return ButtonToggleState.ButtonToggleState_Indeterminate;
+                return ButtonToggleState.None;
 
             return ConvertUIAToggleStateToWelteRenButtonToggleState(togglePattern.CachedToggleState);
         }
@@ -228,7 +228,7 @@ namespace GenericUIA
             {
                 ControlProperties = CreateControlProperties(element),
                 Label = element.CachedName,
-                Type = isPasswordField ? EditType.EditType_Password : EditType.EditType_Text
+                Type = isPasswordField ? EditType.Password : EditType.Plaintext
             };
         }
         #endregion
@@ -261,7 +261,7 @@ namespace GenericUIA
             };
 
             // We are only setting the URL during creation (not content refresh) so we will need the user to re-interact to update.
-            if (element.GetCachedPropertyValue(UIA_PropertyIds.UIA_IsValuePatternAvailablePropertyId) == true)
+            if (element.GetCachedPropertyValue(UIA_PropertyIds.UIA_IsValuePatternAvailablePropertyId) is true)
                 link.URL = UIAElementUtilities.GetElementValue(element);
 
             return link;
@@ -321,23 +321,23 @@ namespace GenericUIA
             switch (headingLevel)
             {
                 case UIAConstants.UIAHeadingLevel.HeadingLevel1:
-                    return StyleType.StyleType_Heading1;
+                    return StyleType.Heading1;
                 case UIAConstants.UIAHeadingLevel.HeadingLevel2:
-                    return StyleType.StyleType_Heading2;
+                    return StyleType.Heading2;
                 case UIAConstants.UIAHeadingLevel.HeadingLevel3:
-                    return StyleType.StyleType_Heading3;
+                    return StyleType.Heading3;
                 case UIAConstants.UIAHeadingLevel.HeadingLevel4:
-                    return StyleType.StyleType_Heading4;
+                    return StyleType.Heading4;
                 case UIAConstants.UIAHeadingLevel.HeadingLevel5:
-                    return StyleType.StyleType_Heading5;
+                    return StyleType.Heading5;
                 case UIAConstants.UIAHeadingLevel.HeadingLevel6:
                 case UIAConstants.UIAHeadingLevel.HeadingLevel7:
                 case UIAConstants.UIAHeadingLevel.HeadingLevel8:
                 case UIAConstants.UIAHeadingLevel.HeadingLevel9:
-                    return StyleType.StyleType_Heading6;
-                case UIAConstants.UIAHeadingLevel.HeadingLevelNone:
+                    return StyleType.Heading6;
+                case UIAConstants.UIAHeadingLevel.HeadingLevel_None:
                 default:
-                    return StyleType.StyleType_Normal;
+                    return StyleType.Generic;
             }
         }
 
@@ -367,23 +367,23 @@ namespace GenericUIA
             {
                 case UIAConstants.UIALandmarkType.Custom:
                     if (element.CachedLocalizedLandmarkType == "banner")
-                        return CreateRegion(element, RegionType.RegionType_Banner);
+                        return CreateRegion(element, RegionType.Banner);
                     else if (element.CachedLocalizedLandmarkType == "content information")
-                        return CreateRegion(element, RegionType.RegionType_Contentinfo);
+                        return CreateRegion(element, RegionType.ContentInfo);
                     else if (element.CachedLocalizedLandmarkType == "complementary")
-                        return CreateRegion(element, RegionType.RegionType_Complementary);
+                        return CreateRegion(element, RegionType.Complementary);
                     else if (element.CachedLocalizedLandmarkType == "region")
-                        return CreateRegion(element, RegionType.RegionType_Generic);
+                        return CreateRegion(element, RegionType.Region);
                     else
                         return null; // There are other types we're ignoring for the time being
                 case UIAConstants.UIALandmarkType.Form:
-                    return CreateRegion(element, RegionType.RegionType_Form);
+                    return CreateRegion(element, RegionType.Form);
                 case UIAConstants.UIALandmarkType.Main:
-                    return CreateRegion(element, RegionType.RegionType_Main);
+                    return CreateRegion(element, RegionType.Main);
                 case UIAConstants.UIALandmarkType.Navigation:
-                    return CreateRegion(element, RegionType.RegionType_Navigation);
+                    return CreateRegion(element, RegionType.Navigation);
                 case UIAConstants.UIALandmarkType.Search:
-                    return CreateRegion(element, RegionType.RegionType_Search);
+                    return CreateRegion(element, RegionType.Search);
                 default: // intentional null
                     return null;
             }

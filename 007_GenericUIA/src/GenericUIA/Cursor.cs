@@ -1,6 +1,6 @@
 using Interop.Ace;
 using System;
-using static UIAConstants;
+using UIAConstants;
 
 namespace GenericUIA
 {
@@ -203,11 +203,11 @@ namespace GenericUIA
 
 			if (m_elementNavigator.Element == null)
 			{
-				Interop.UIAutomation.IUIAutomationElement focusedElement = m_UIA.GetFocusedElement();
+				Interop.UIAutomation.IUIAutomationElement focusedElement = m_UIA.GetFocusedElementBuildCache(m_elementNavigator.CacheRequest);
 				if (focusedElement != null)
 				{
 					m_elementNavigator.Element = focusedElement;
-					this.UpdatePositionInfo();
+					this.UpdatePositionInfo(0);
                     m_processId = focusedElement.CachedProcessId;
 				}
 			}
@@ -231,7 +231,7 @@ namespace GenericUIA
             if (m_elementNavigator.IsWantedElement(element))
             {
                 m_elementNavigator.Element = element;
-                return UpdatePositionInfo();
+                return UpdatePositionInfo(0);
             }
 
             return MoveToFirstElement();

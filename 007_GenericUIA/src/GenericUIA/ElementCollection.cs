@@ -3,7 +3,7 @@ using System;
 using WelteRen;
 using System.Collections.Generic;
 using UIAExtensions;
-using static UIAConstants;
+using UIAConstants;
 
 namespace GenericUIA
 {
@@ -50,7 +50,7 @@ namespace GenericUIA
                 return false;
 
             m_position.ElementNavigator.Element = m_elements[index];
-            m_position.UpdatePositionInfo();
+            m_position.UpdatePositionInfo(0);
 
 			return true;
         }

@@ -718,7 +718,7 @@ namespace GenericUIA
             }
 
             // Keep in sync with Interop.UIAutomation.UIAControlType constants
-            switch (element.CachedControlType)
+            switch ((UIAConstants.UIAControlType)element.CachedControlType)
 			{
 				case UIAConstants.UIAControlType.List:
 					return true;
@@ -728,7 +728,7 @@ namespace GenericUIA
 					return true;
 			}
 
-			if (element.GetCachedPropertyValue((int) UIAConstants.UIAPropertyID.LandmarkType) != 0)
+			if ((int)element.GetCachedPropertyValue((int) UIAConstants.UIAPropertyID.LandmarkType) != 0)
 			{
 				return true;
 			}
@@ -752,9 +752,9 @@ namespace GenericUIA
             if(element.CachedName.Trim().ToLower() != parentElement.CachedName.Trim().ToLower()) {
                 return parentElement.CachedName.ToLower().Contains(element.CachedName.Trim().ToLower()) && !element.HasValidRect();
             } else {
-                if(element.CachedControlType == UIAConstants.UIAControlType.StaticText)
+                if((UIAConstants.UIAControlType)element.CachedControlType == UIAConstants.UIAControlType.Text)
                 {
-                    switch(parentElement.CachedControlType)
+                    switch((UIAConstants.UIAControlType)parentElement.CachedControlType)
                     {
                         case UIAConstants.UIAControlType.Button:
                         case UIAConstants.UIAControlType.CheckBox:
@@ -763,7 +763,7 @@ namespace GenericUIA
                         case UIAConstants.UIAControlType.ListItem:
                         case UIAConstants.UIAControlType.RadioButton:
                         case UIAConstants.UIAControlType.TabItem:
-                        case UIAConstants.UIAControlType.StaticText:
+                        case UIAConstants.UIAControlType.Text:
                         case UIAConstants.UIAControlType.Group:
                             return true;
                     }
@@ -774,7 +774,7 @@ namespace GenericUIA
 
         private bool ShouldFilterCustomElement(IUIAutomationElement element)
         {
-            if(element.CachedControlType != UIAConstants.UIAControlType.Custom)
+            if((UIAConstants.UIAControlType)element.CachedControlType != UIAConstants.UIAControlType.Custom)
             {
                 throw new System.Exception("ShouldFilterCustomElement Expected element.CachedControlType to be UIAControlType.Custom");
             }
@@ -792,7 +792,7 @@ namespace GenericUIA
 
         private bool ShouldFilterListItemElement(IUIAutomationElement element)
         {
-            if(element.CachedControlType != UIAConstants.UIAControlType.ListItem)
+            if((UIAConstants.UIAControlType)element.CachedControlType != UIAConstants.UIAControlType.ListItem)
             {
                 throw new System.Exception("ShouldFilterListItemElement Expected element.CachedControlType to be UIAControlType.ListItem");
             }
@@ -803,7 +803,7 @@ namespace GenericUIA
             {
                 if(element.CachedName.Trim().ToLower() == childElement.CachedName.Trim().ToLower())
                 {
-                    switch(childElement.CachedControlType)
+                    switch((UIAConstants.UIAControlType)childElement.CachedControlType)
                     {
                         case UIAConstants.UIAControlType.Button:
                         case UIAConstants.UIAControlType.RadioButton:
@@ -817,7 +817,7 @@ namespace GenericUIA
 
         private bool ShouldFilterListElement(IUIAutomationElement element)
         {
-            if(element.CachedControlType != UIAConstants.UIAControlType.List)
+            if((UIAConstants.UIAControlType)element.CachedControlType != UIAConstants.UIAControlType.List)
             {
                 throw new System.Exception("ShouldFilterListElement Expected element.CachedControlType to be UIAControlType.List");
             }
@@ -844,7 +844,7 @@ namespace GenericUIA
                 return true;
             }
 
-            switch(element.CachedControlType)
+            switch((UIAConstants.UIAControlType)element.CachedControlType)
             {
                 case UIAConstants.UIAControlType.ListItem:
                     return ShouldFilterListItemElement(element);
@@ -1016,7 +1016,7 @@ namespace GenericUIA
                 if(UIAElementUtilities.HasValidRect(m_element)) {
                     var boundingRectangle = m_element.CachedBoundingRectangle;
                     if(UIAElementUtilities.IsRectVisible(boundingRectangle)) {
-                        tagPOINT clickPoint = new();
+                        Interop.UIAutomation.tagPOINT clickPoint = new();
                         clickPoint.x = (boundingRectangle.left + boundingRectangle.right) / 2;
                         clickPoint.y = (boundingRectangle.top + boundingRectangle.bottom) / 2;
                         element = m_UIA.ElementFromPointBuildCache(clickPoint, m_CacheRequest);

@@ -38,7 +38,7 @@ namespace GenericUIA
                     return false;
                 }
                 
-                IUIAutomationElement foundElement = rootElement.FindFirst(TreeScope.TreeScope_Subtree, condition);
+                IUIAutomationElement foundElement = rootElement.FindFirst(TreeScope.TreeScope_Subtree, conditionOnVirtualSubtree);
                 return foundElement != null;
             }
             catch (Exception)

@@ -18,7 +18,7 @@ namespace GenericUIA
         public static string FormRegionEnd => Localizer.Localize("form region end");
         public static string MainRegionStart => Localizer.Localize("main region");
         public static string MainRegionEnd => Localizer.Localize("main region end");
-        public static string NavigationRegionStart => Localizer.Localize("mavigation region");
+        public static string NavigationRegionStart => Localizer.Localize("navigation region");
         public static string NavigationRegionEnd => Localizer.Localize("navigation region end");
         public static string SearchRegionStart => Localizer.Localize("search region");
         public static string SearchRegionEnd => Localizer.Localize("search region end");
@@ -33,7 +33,7 @@ namespace GenericUIA
         public static string TableStart => Localizer.Localize("table with {0} columns and {1} rows");
         public static string TableEnd => Localizer.Localize("table end");
         public static string NestedTableStart => Localizer.Localize("table with {0} columns and {1} rows nesting level {2}");
-        public static string NestedTableEnd => Localizer.Localize("table end nesting lefel {0}");
+        public static string NestedTableEnd => Localizer.Localize("table end nesting level {0}");
 
     }
 

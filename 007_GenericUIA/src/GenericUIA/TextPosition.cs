@@ -89,7 +89,7 @@ namespace GenericUIA
 
 
 			private List<KeyValuePair<WordOffsets, string>> m_words = new List<KeyValuePair<WordOffsets, string>>();
-			private WordOffsets	m_offsets;
+			private WordOffsets	m_offsets = new WordOffsets(-1, -1);
 			private int m_position;
 			private char m_ch;
 			private string m_word = "";
@@ -102,7 +102,7 @@ namespace GenericUIA
 			public int startOffset;
 			public int endOffset;
 
-			private WordOffsets(int start = -1, int end = -1)
+			internal WordOffsets(int start = -1, int end = -1)
 			{
 				startOffset = start;
 				endOffset = end;
@@ -143,7 +143,7 @@ namespace GenericUIA
 
 			var containerStatus = m_container.ElementNavigator.GetContainerStatusForElement(element);
 			int containerLevel = 0;
-			if (containerStatus != ContainerStatus.None)
+			if (containerStatus != ContainerStatus.NoContainer)
 				containerLevel = m_container.ElementNavigator.GetContainerNestingLevel(element);
 			var text = UIAElementUtilities.GetElementText(element, containerStatus, containerLevel) ?? string.Empty;
 
@@ -256,7 +256,7 @@ namespace GenericUIA
 		{
 			get 
 			{
-				var pos = m_elementText.Length == 0 ? null : m_elementText.Substring(Offset,1);
+				var pos = Offset >= m_elementText.Length ? null : m_elementText.Substring(Offset,1);
 				if (string.IsNullOrWhiteSpace(pos))
 				{
 					m_offsetInUnit = 0;

@@ -269,9 +269,9 @@ namespace GenericUIA
             GetGridRowAndColumnCount(element, ref rowCount, ref columnCount);
 
             if (nestingLevel == 0)
-                return string.Format(LocalizedStrings.TableStart, rowCount, columnCount);
+                return string.Format(LocalizedStrings.TableStart, columnCount, rowCount);
             else
-                return string.Format(LocalizedStrings.NestedTableStart, rowCount, columnCount, nestingLevel);
+                return string.Format(LocalizedStrings.NestedTableStart, columnCount, rowCount, nestingLevel);
         }
 
         internal static bool IsElementSelected(IUIAutomationElement element)
