@@ -10,6 +10,8 @@ namespace GenericUIA
     /// </summary>
     public class Collections : Existence, IAceCollections
     {
+        private const int UIA_RuntimeIdPropertyId = 30000;
+
         public Collections(IUIAutomationElement element) : base(element)
         {
         }
@@ -39,7 +41,7 @@ namespace GenericUIA
 
             // The cursor's element is searched with the matches so that the caret lands at its place in tree order
             IUIAutomationCondition typeCondition = m_UIA.CreateAndCondition(m_elementNavigator.VirtualUIACursorCondition, condition);
-            IUIAutomationCondition currentCondition = m_UIA.CreatePropertyCondition((int)UIAConstants.UIAPropertyID.RuntimeId, current.GetRuntimeId());
+            IUIAutomationCondition currentCondition = m_UIA.CreatePropertyCondition(UIA_RuntimeIdPropertyId, current.GetRuntimeId());
             IUIAutomationElementArray results = NavServices.GetDescendants(root, m_UIA.CreateOrCondition(typeCondition, currentCondition), m_elementNavigator.CacheRequest);
             if (results == null)
                 return null;

@@ -553,8 +553,8 @@ namespace GenericUIA
         private IUIAutomationElement? GetFirstChildElement(IUIAutomationElement element, ContainerStatus elementContainerStatus = ContainerStatus.NoContainer, bool ShouldUpdateContainers = false) {
             switch(m_cursorType)
             {
-                case Ace_CursorTypes.Ace_CursorUIAControlView:
-                case Ace_CursorTypes.Ace_CursorRawElement:
+                case Ace_CursorTypes.Ace_CursorJawsUIA:
+                case Ace_CursorTypes.Ace_CursorInvisibleUIA:
                     if(m_scanCursorTreeWalker != null)
                     {
                         return m_scanCursorTreeWalker.GetFirstChildElementBuildCache(element, m_CacheRequest);
@@ -580,8 +580,8 @@ namespace GenericUIA
         private IUIAutomationElement? GetLastChildElement(IUIAutomationElement element, bool ShouldUpdateContainers = false) {
             switch(m_cursorType)
             {
-                case Ace_CursorTypes.Ace_CursorUIAControlView:
-                case Ace_CursorTypes.Ace_CursorRawElement:
+                case Ace_CursorTypes.Ace_CursorJawsUIA:
+                case Ace_CursorTypes.Ace_CursorInvisibleUIA:
                     if(m_scanCursorTreeWalker != null)
                     {
                         return m_scanCursorTreeWalker.GetLastChildElementBuildCache(element, m_CacheRequest);
@@ -606,8 +606,8 @@ namespace GenericUIA
         private IUIAutomationElement? GetNextSiblingElement(IUIAutomationElement element, ContainerStatus elementContainerStatus = ContainerStatus.NoContainer, bool ShouldUpdateContainers = false) {
             switch(m_cursorType)
             {
-                case Ace_CursorTypes.Ace_CursorUIAControlView:
-                case Ace_CursorTypes.Ace_CursorRawElement:
+                case Ace_CursorTypes.Ace_CursorJawsUIA:
+                case Ace_CursorTypes.Ace_CursorInvisibleUIA:
                     if(m_scanCursorTreeWalker != null)
                     {
                         return m_scanCursorTreeWalker.GetNextSiblingElementBuildCache(element, m_CacheRequest);
@@ -635,8 +635,8 @@ namespace GenericUIA
         private IUIAutomationElement? GetPreviousSiblingElement(IUIAutomationElement element, bool ShouldUpdateContainers = false) {
             switch(m_cursorType)
             {
-                case Ace_CursorTypes.Ace_CursorUIAControlView:
-                case Ace_CursorTypes.Ace_CursorRawElement:
+                case Ace_CursorTypes.Ace_CursorJawsUIA:
+                case Ace_CursorTypes.Ace_CursorInvisibleUIA:
                     if(m_scanCursorTreeWalker != null)
                     {
                         return m_scanCursorTreeWalker.GetPreviousSiblingElementBuildCache(element, m_CacheRequest);
@@ -661,8 +661,8 @@ namespace GenericUIA
         private IUIAutomationElement? GetParentElement(IUIAutomationElement element, MoveDirection direction = MoveDirection.Next, ContainerStatus elementContainerStatus = ContainerStatus.NoContainer, bool ShouldUpdateContainers = false) {
             switch(m_cursorType)
             {
-                case Ace_CursorTypes.Ace_CursorUIAControlView:
-                case Ace_CursorTypes.Ace_CursorRawElement:
+                case Ace_CursorTypes.Ace_CursorJawsUIA:
+                case Ace_CursorTypes.Ace_CursorInvisibleUIA:
                     if(m_scanCursorTreeWalker != null)
                     {
                             return m_scanCursorTreeWalker.GetParentElementBuildCache(element, m_CacheRequest);
