@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions; // For Regex
 using UIAExtensions;
+using Interop.UIAutomation;
 
 namespace GenericUIA
 {
@@ -154,7 +155,7 @@ namespace GenericUIA
             if (element == null)
                 throw new Exception("GetButtonToggleState expected 'element' not to be null");
 
-            if(element.GetCachedPattern(UIAPattern.Toggle) is not Interop.UIAutomation.IUIAutomationTogglePattern togglePattern)
+            if(element.GetCachedPattern(UIAConstants.UIAPatternID.Toggle) is not Interop.UIAutomation.IUIAutomationTogglePattern togglePattern)
                 return ButtonToggleState.None;
 
             return ConvertUIAToggleStateToWelteRenButtonToggleState(togglePattern.CachedToggleState);
@@ -208,7 +209,7 @@ namespace GenericUIA
                 Label = UIAElementUtilities.GetElementText(element, ContainerStatus.NoContainer, (int)UIAConstants.UIAInflateFlags.None),
             };
 
-            if (element.GetCachedPattern(UIAPattern.Toggle) is not Interop.UIAutomation.IUIAutomationTogglePattern togglePattern)
+            if (element.GetCachedPattern(UIAConstants.UIAPatternID.Toggle) is not Interop.UIAutomation.IUIAutomationTogglePattern togglePattern)
                 return checkbox; // No support for states (not ideal but acceptable)
 
             // Checkboxes can receive mixed as a valid result where toggle UIA pattern is the only control type which uses tri-state
