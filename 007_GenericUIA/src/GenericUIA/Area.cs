@@ -1,5 +1,6 @@
 using Interop.Ace;
 using Interop.UIAutomation;
+using UIAExtensions;
 
 namespace GenericUIA
 {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Interop.UIAutomation;
+using UIAExtensions;
 
 namespace GenericUIA
 {

@@ -1,5 +1,6 @@
 using System;
 using Interop.UIAutomation;
+using UIAExtensions;
 using Interop.Ace;
 using System.Runtime.InteropServices;
 

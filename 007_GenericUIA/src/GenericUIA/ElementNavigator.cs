@@ -750,7 +750,7 @@ namespace GenericUIA
             }
 
             if(element.CachedName.Trim().ToLower() != parentElement.CachedName.Trim().ToLower()) {
-                return parentElement.CachedName.ToLower().Contains(element.CachedName.Trim().ToLower()) && !element.HasValidRect();
+                return parentElement.CachedName.ToLower().Contains(element.CachedName.Trim().ToLower()) && !UIAElementUtilities.HasValidRect(element);
             } else {
                 if((UIAConstants.UIAControlType)element.CachedControlType == UIAConstants.UIAControlType.Text)
                 {
@@ -779,7 +779,7 @@ namespace GenericUIA
                 throw new System.Exception("ShouldFilterCustomElement Expected element.CachedControlType to be UIAControlType.Custom");
             }
 
-            if(element.IsLandmark())
+            if(UIAElementUtilities.IsLandmark(element))
             {
                 return false;
             }
@@ -822,12 +822,12 @@ namespace GenericUIA
                 throw new System.Exception("ShouldFilterListElement Expected element.CachedControlType to be UIAControlType.List");
             }
 
-            if(element.IsLandmark())
+            if(UIAElementUtilities.IsLandmark(element))
             {
                 return false;
             }
 
-            if(!element.HasChildren())
+            if(!UIAElementUtilities.HasChildren(element))
             {
                 return true;
             }
