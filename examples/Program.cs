@@ -12,6 +12,7 @@ namespace Examples
             {
                 case "log": return Log(input);
                 case "luis": return Luis(input);
+                case "uia": return Uia(input);
                 case "welteren": return Welteren(input);
                 default:
                     Console.Error.WriteLine("usage: examples <part> <input...>  (parts: see README)");

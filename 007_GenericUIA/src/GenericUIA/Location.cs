@@ -3,7 +3,6 @@ using Interop.UIAutomation;
 using System;
 using System.Linq;
 using WinApiWrappers;
-using UIAUtils;
 
 namespace GenericUIA
 {

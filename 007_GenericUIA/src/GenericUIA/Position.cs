@@ -1,5 +1,4 @@
 using System;
-using UIAUtils;
 using Interop.Ace;
 using Interop.UIAutomation;
 using UIAExtensions;
