@@ -18,7 +18,7 @@ namespace Tests
                 => new WordParser().Parse(text, onlyOnWhitespace).Select(w => (w.Key.startOffset, w.Key.endOffset, w.Value)).ToList();
         }
 
-        // An element as UIA would give it to the cursor: cached properties and patterns from a table
+        // An element (or pattern) as UIA would hand it to the cursor: its cached properties and patterns from a table
         public class FakeElement : DispatchProxy
         {
             public Dictionary<string, object> Values = new();
