@@ -21,8 +21,7 @@ namespace GenericUIA
 
         public void RightClick()
         {
-            // UIA's equivalent of a right click: the element's context menu
-            (m_elementNavigator.Element as IUIAutomationElement3)?.ShowContextMenu();
+            m_elementNavigator.Element?.RightClick();
         }
     }
 }
