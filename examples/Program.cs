@@ -20,6 +20,7 @@ namespace Examples
                 case "voice": return Voice(input);
                 case "gates": return Gates(input);
                 case "picturesmart": return PictureSmart(input);
+                case "uia": return Uia(input);
                 case "welteren": return Welteren(input);
                 default:
                     Console.Error.WriteLine("usage: examples <part> <input...>  (parts: see README)");
