@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Resources;
 using System.Collections.Frozen;
 using System.Diagnostics.CodeAnalysis;
-using static DotNetImportExport.FalseQuestionsContainer;
 using System.Dynamic;
 
 namespace DotNetImportExport {
@@ -24,7 +23,7 @@ namespace DotNetImportExport {
             string reconcilationFolder = Utilities.RequiredSetting(ReconcilationFolder, nameof(ReconcilationFolder));
             string productName = Utilities.RequiredSetting(ProductName, nameof(ProductName));
             string rootPath = string.Empty;
-            if (Constants.archiveType == Constants.ArchiveType.SystemBackup) {
+            if (Constants.archiveType == Constants.ArchiveType.Schema1) {
                 rootPath = Path.Combine(reconcilationFolder, productName, "Settings");
             } else {
                 rootPath = Path.Combine(reconcilationFolder, productName, m_rootType, "Settings");

@@ -7,8 +7,6 @@ using System.Security.Principal;
 using System.IO.Compression;
 using System.Xml.XPath;
 using SyraRex;
-using static DotNetImportExport.Lib.Win32;
-using INIFileParser;
 
 namespace DotNetImportExport.Export
 {
