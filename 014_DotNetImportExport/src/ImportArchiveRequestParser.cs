@@ -285,7 +285,7 @@ namespace DotNetImportExport
                     {
                         new Tuple<string, string>(Combine(_reconcilliationFolder, GetElement("Application"), "UserRoot", "Settings"), userRootSettingsFolder),
                         new Tuple<string, string>(Combine(_reconcilliationFolder, GetElement("Application"), "SharedRoot", "Settings"), sharedRootSettingsFolder),
-                        new Tuple<string, string>(Combine(_reconcilliationFolder, GetElement("Application"), "VoiceAssistantRoot", "Settings"), _voiceAssistantDirectory)
+                        new Tuple<string, string>(Combine(_reconcilliationFolder, GetElement("Application"), "VoiceAssistantRoot"), _voiceAssistantDirectory)
                     };
 
                     var reconcilliationFiles = Directory.GetFiles(_reconcilliationFolder, "*", SearchOption.AllDirectories);
@@ -365,8 +365,8 @@ namespace DotNetImportExport
                 try
                 {
                     FileLockChecker.CheckForLockFilesAndThrow(userRootSettingsFolder);
-                    FileLockChecker.CheckForLockFileAndThrow(Combine(sharedRootSettingsFolder, "Settings", "Init", "JFW.ini"));
-                    FileLockChecker.CheckForLockFileAndThrow(_voiceAssistantDirectory);
+                    FileLockChecker.CheckForLockFileAndThrow(Combine(sharedRootSettingsFolder, "Init", "JFW.ini"));
+                    FileLockChecker.CheckForLockFilesAndThrow(_voiceAssistantDirectory);
                 }
                 catch(IOException e)
                 {

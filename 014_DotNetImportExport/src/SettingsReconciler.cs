@@ -145,7 +145,7 @@ namespace DotNetImportExport
                         {
                             IniReconcile(file, archiveFile, ReconcileOption);
                         }
-                        if (ReconcileOption == ReconcilliationType.KeepUserSetting)
+                        else if (ReconcileOption == ReconcilliationType.KeepUserSetting)
                         {
                             CopyToArchive(file);
                         }

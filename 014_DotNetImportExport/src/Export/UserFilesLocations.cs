@@ -410,7 +410,7 @@ public class UserFilesLocations
 
     private string ResolveLanguage(string path, string language)
     {
-        return path.ToLower().Replace("$lang", language);
+        return path.Replace("$lang", language, StringComparison.OrdinalIgnoreCase);
     }
 
     private string ResolvePath(string path)
@@ -419,7 +419,7 @@ public class UserFilesLocations
         {
             if (path.ToLower().Contains(key))
             {
-                return path.ToLower().Replace(key, _pathsDictionary[key]);
+                return path.Replace(key, _pathsDictionary[key], StringComparison.OrdinalIgnoreCase);
             }
         }
         return string.Empty;
