@@ -22,6 +22,7 @@ namespace Examples
                 case "picturesmart": return PictureSmart(input);
                 case "uia": return Uia(input);
                 case "welteren": return Welteren(input);
+                case "backupinfo": return BackupInfo(input);
                 default:
                     Console.Error.WriteLine("usage: examples <part> <input...>  (parts: see README)");
                     return 2;
