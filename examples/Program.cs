@@ -15,6 +15,7 @@ namespace Examples
                 case "update": return Update(input);
                 case "voices": return Voices(input);
                 case "faces": return Faces(input);
+                case "report": return Report(input);
                 default:
                     Console.Error.WriteLine("usage: examples <part> <input...>  (parts: see README)");
                     return 2;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Text.RegularExpressions;
 using SyraRex;
@@ -445,8 +446,8 @@ namespace CydaVan.ReportDetails
     {
       lock (m_lock)
       {
-        ProgressAmount += 1.0 / m_configuration.CollectorSettingsList.Count * 100.0;
-        ProgressCallback?.Report((int)ProgressAmount);
+        ProgressAmount += 1.0 / m_configuration.CollectorSettingsList.Count(setting => setting.IsEnabled) * 100.0;
+        ProgressCallback?.Report((int)Math.Round(ProgressAmount));
       }
     }
 

@@ -43,7 +43,7 @@ namespace CydaVan.ReportDetails.DataCollectors
       foreach (var log in logs)
       {
         try {
-          logName = log.LogDisplayName;
+          logName = log.Log;
         }
         catch (Exception e) {
           Logging.FSLogWarning(Logger.General, "Unable to get Event Log display name.\nError Message: {0}", e);

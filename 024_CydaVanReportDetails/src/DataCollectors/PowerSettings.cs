@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using Microsoft.Win32;
-using FSLogDotNetCore;
+using SyraRex;
 using CydaVan.Settings;
 using CydaVan.Utilities;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using FSLogDotNetCore;
+using SyraRex;
 using CydaVan.Settings;
 using CydaVan.Utilities;
 

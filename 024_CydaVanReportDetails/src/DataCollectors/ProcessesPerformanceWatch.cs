@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Diagnostics;
-using FSLogDotNetCore;
+using SyraRex;
 
 namespace CydaVan.ReportDetails.DataCollectors
 {
@@ -77,6 +77,8 @@ namespace CydaVan.ReportDetails.DataCollectors
             {
                 processesPerformanceCounter.Value.Dispose();
             }
+            m_processesPerformanceCounters.Clear();
+            m_instance = null;
 
             System.GC.SuppressFinalize(this);
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using FSLogDotNetCore;
+using SyraRex;
 using CydaVan.Settings;
 using CydaVan.Utilities;
 using Microsoft.Win32;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Runtime.CompilerServices;
 using System.Text;
-using FSLogDotNetCore;
+using SyraRex;
 using CydaVan.Settings;
 using CydaVan.Utilities;
 using Microsoft.Management.Infrastructure;

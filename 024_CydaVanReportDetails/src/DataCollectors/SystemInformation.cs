@@ -157,24 +157,24 @@ public class SystemInformation : DataCollector
                 double adapterRam = Convert.ToDouble(cimInstance.CimInstanceProperties["AdapterRam"].Value);
                 if (currentBitsPerPixel.Value != null)
                 {
-                    report.Summary.Write($"Name - {cimInstance.CimInstanceProperties["Name"]}");
-                    report.Summary.Write($"DeviceID - {cimInstance.CimInstanceProperties["DeviceID"]}");
+                    report.Summary.Write($"Name - {cimInstance.CimInstanceProperties["Name"].Value}");
+                    report.Summary.Write($"DeviceID - {cimInstance.CimInstanceProperties["DeviceID"].Value}");
                     report.Summary.Write($"AdapterRAM - {adapterRam}");
                     report.Summary.Write($"Parsed AdapterRAM - {this.ParseToMegabytes(adapterRam, "Bytes")} MB");
-                    report.Summary.Write($"AdapterDACType - {cimInstance.CimInstanceProperties["AdapterDACType"]}");
-                    report.Summary.Write($"Monochrome - {cimInstance.CimInstanceProperties["Monochrome"]}");
-                    report.Summary.Write($"DriverVersion - {cimInstance.CimInstanceProperties["DriverVersion"]}");
-                    report.Summary.Write($"DriverDate - {cimInstance.CimInstanceProperties["DriverDate"]}");
-                    report.Summary.Write($"VideoProcessor - {cimInstance.CimInstanceProperties["VideoProcessor"]}");
-                    report.Summary.Write($"VideoArchitecture  - {cimInstance.CimInstanceProperties["VideoArchitecture"]}");
-                    report.Summary.Write($"VideoMemoryType  - {cimInstance.CimInstanceProperties["VideoMemoryType"]}");
-                    report.Summary.Write($"ConfigManagerErrorCode  - {cimInstance.CimInstanceProperties["ConfigManagerErrorCode"]}");
-                    report.Summary.Write($"LastErrorCode  - {cimInstance.CimInstanceProperties["LastErrorCode"]}");
-                    report.Summary.Write($"ErrorCleared  - {cimInstance.CimInstanceProperties["ErrorCleared"]}");
-                    report.Summary.Write($"ErrorDescription  - {cimInstance.CimInstanceProperties["ErrorDescription"]}");
-                    report.Summary.Write($"Status  - {cimInstance.CimInstanceProperties["Status"]}");
-                    report.Summary.Write($"StatusInfo  - {cimInstance.CimInstanceProperties["StatusInfo"]}");
-                    report.Summary.Write($"VideoModeDescription  - {cimInstance.CimInstanceProperties["VideoModeDescription"]}");
+                    report.Summary.Write($"AdapterDACType - {cimInstance.CimInstanceProperties["AdapterDACType"].Value}");
+                    report.Summary.Write($"Monochrome - {cimInstance.CimInstanceProperties["Monochrome"].Value}");
+                    report.Summary.Write($"DriverVersion - {cimInstance.CimInstanceProperties["DriverVersion"].Value}");
+                    report.Summary.Write($"DriverDate - {cimInstance.CimInstanceProperties["DriverDate"].Value}");
+                    report.Summary.Write($"VideoProcessor - {cimInstance.CimInstanceProperties["VideoProcessor"].Value}");
+                    report.Summary.Write($"VideoArchitecture  - {cimInstance.CimInstanceProperties["VideoArchitecture"].Value}");
+                    report.Summary.Write($"VideoMemoryType  - {cimInstance.CimInstanceProperties["VideoMemoryType"].Value}");
+                    report.Summary.Write($"ConfigManagerErrorCode  - {cimInstance.CimInstanceProperties["ConfigManagerErrorCode"].Value}");
+                    report.Summary.Write($"LastErrorCode  - {cimInstance.CimInstanceProperties["LastErrorCode"].Value}");
+                    report.Summary.Write($"ErrorCleared  - {cimInstance.CimInstanceProperties["ErrorCleared"].Value}");
+                    report.Summary.Write($"ErrorDescription  - {cimInstance.CimInstanceProperties["ErrorDescription"].Value}");
+                    report.Summary.Write($"Status  - {cimInstance.CimInstanceProperties["Status"].Value}");
+                    report.Summary.Write($"StatusInfo  - {cimInstance.CimInstanceProperties["StatusInfo"].Value}");
+                    report.Summary.Write($"VideoModeDescription  - {cimInstance.CimInstanceProperties["VideoModeDescription"].Value}");
                     report.Summary.WriteLine();
                 }
             }
@@ -206,7 +206,7 @@ public class SystemInformation : DataCollector
         ProcessStartInfo psi = new ProcessStartInfo
         {
             FileName = "cmd.exe",
-            Arguments = @"/C wmic qfe list full / format:table > """ + Path.Combine(report.RootPath, "InstalledUpdates.txt") + "\"",
+            Arguments = @"/C wmic qfe list full /format:table > """ + Path.Combine(report.RootPath, "InstalledUpdates.txt") + "\"",
             UseShellExecute = false,
             CreateNoWindow = true,
         };
