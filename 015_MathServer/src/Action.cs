@@ -395,7 +395,7 @@ namespace MathServer
             }
             foreach (Element e in elements[0])
             {
-                if (e.data.Crossout == Crossout.None)
+                if (e.data.Crossout == Crossout.NotSet)
                 {
                     e.data.Crossout = Crossout.Yes;
                 }
@@ -671,6 +671,7 @@ namespace MathServer
             {
                 throw new System.Exception("Expected node not to be null.");
             }
+            elements ??= new List<Element>();   // an empty <mfenced/> has no children
             XmlNode openNode = node.SelectSingleNode("@open");
             string openText = (IsValidTextNode(openNode) ? openNode.InnerText.Trim() : "(");
             XmlNode closeNode = node.SelectSingleNode("@close");

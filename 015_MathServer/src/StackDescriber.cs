@@ -27,7 +27,7 @@ namespace MathServer
                 flags &= ~StackInfoFlags.Column;
 
             if (flags == StackInfoFlags.None) return content;       // special case: no info wanted
-            if (flags == (StackInfoFlags.Column | StackInfoFlags.Row))
+            if ((flags & (StackInfoFlags.Column | StackInfoFlags.Row)) == (StackInfoFlags.Column | StackInfoFlags.Row))
                 return DescribeWithRowAndColumnInfo(element, content);
             if ((flags & StackInfoFlags.Column) == StackInfoFlags.Column)
                 return DescribeWithColumnInfo(element, content);
@@ -113,7 +113,7 @@ namespace MathServer
         private string GetRowTypeDescription(Element element)
         {
             Element elem = ElementTypeGroups.IsStackRowOrCarries(element) ? element : element.parent;
-            if (elem == null || elem.data.ElementaryMathRowType == ElementaryMathRowType.None)
+            if (elem == null || elem.data.ElementaryMathRowType == ElementaryMathRowType.Unknown)
                 return null;
 
             string xpath = xPathStackRows + elem.data.ElementaryMathRowType;
