@@ -16,6 +16,9 @@ namespace Examples
                 case "voices": return Voices(input);
                 case "faces": return Faces(input);
                 case "math": return Math(input);
+                case "gates": return Gates(input);
+                case "picturesmart": return PictureSmart(input);
+                case "welteren": return Welteren(input);
                 case "report": return Report(input);
                 default:
                     Console.Error.WriteLine("usage: examples <part> <input...>  (parts: see README)");
