@@ -23,6 +23,7 @@ namespace Examples
                 case "uia": return Uia(input);
                 case "welteren": return Welteren(input);
                 case "backupinfo": return BackupInfo(input);
+                case "report": return Report(input);
                 default:
                     Console.Error.WriteLine("usage: examples <part> <input...>  (parts: see README)");
                     return 2;
