@@ -17,6 +17,7 @@ namespace Examples
                 case "faces": return Faces(input);
                 case "math": return Math(input);
                 case "gates": return Gates(input);
+                case "cloudsync": return CloudSync(input);
                 default:
                     Console.Error.WriteLine("usage: examples <part> <input...>  (parts: see README)");
                     return 2;

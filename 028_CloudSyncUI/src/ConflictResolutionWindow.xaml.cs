@@ -16,7 +16,7 @@ namespace CloudSyncUI;
 /// Shows how this device's settings differ from the cloud's copy and lets the user pick one of
 /// <see cref="ConflictResolutionAction"/> values to resolve the conflict.
 /// </summary>
-internal partial class CloudSyncConflictResolutionWindow : INotifyPropertyChanged
+public partial class CloudSyncConflictResolutionWindow : INotifyPropertyChanged
 {
     public CloudSyncUI.Localization.CloudSyncConflictResolutionWindowLocalizedStrings LocalizedStrings { get; } = new();
 

@@ -78,7 +78,7 @@ internal static class LocalizationInitializer
             string localeDirectory = string.Empty;
 
             // call this method, which returns the product root folder and locale folder.
-            Localizer.FindProductLocaleDirectory (ref productRootDirectory, ref localeDirectory, Language, possibleProducts);
+            Localizer.FindProductLocaleDirectory (out productRootDirectory, out localeDirectory, Language, possibleProducts);
 
             // if either of these 2 vars is empty, then no language files were found
             if (string.IsNullOrEmpty (localeDirectory) || string.IsNullOrEmpty (productRootDirectory))
