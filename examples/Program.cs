@@ -24,6 +24,7 @@ namespace Examples
                 case "welteren": return Welteren(input);
                 case "backupinfo": return BackupInfo(input);
                 case "report": return Report(input);
+                case "cloudsync": return CloudSync(input);
                 default:
                     Console.Error.WriteLine("usage: examples <part> <input...>  (parts: see README)");
                     return 2;
