@@ -1,10 +1,7 @@
 using Interop.Ace;
-using Interop.UIAutomation.UIAutomationExtensions;
+using UIAExtensions;
 using System;
 
-using UIAConstants = Interop.UIAutomation.UIAutomationConstants;
-using UIAConditions = Interop.UIAutomation.UIAutomationConditions;
-using UIAExtensions = Interop.UIAutomation.UIAutomationExtensions;
 
 namespace Edge
 {

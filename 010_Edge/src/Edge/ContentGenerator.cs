@@ -8,8 +8,9 @@ using WelteRen;
 using Interop.UIAutomation;
 using Utilities;
 
-using static EdgeUIAutomation.UIAConstants;
-using static EdgeUIAutomation.UIAExtensions;
+using UIAConstants;
+using UIAExtensions;
+using ExpandCollapseState = WelteRen.ExpandCollapseState;
 
 namespace Edge
 {
@@ -1027,7 +1028,7 @@ namespace Edge
                 case ToggleState.ToggleState_On:
                     return CheckboxState.Checked;
                 case ToggleState.ToggleState_Off:
-                    return CheckboxState.Unchecked;
+                    return CheckboxState.NotChecked;
                 default:
                     throw new Exception("ConvertUIAToggleStateToWelteRenCheckboxState expected a known UIA ToggleState");
             }

@@ -18,6 +18,73 @@ namespace Edge
             m_range.MoveEndToStart();
         }
 
+        public bool MoveToNextCharacter()
+        {
+            return MoveToNextCharacterOrWord(() => m_range.Move(UIA.TextUnit.TextUnit_Character, 1) == 1);
+        }
+
+        public bool MoveToPriorCharacter()
+        {
+            return MoveTo(() => m_range.Move(UIA.TextUnit.TextUnit_Character, -1) == -1, MoveToBeginningOfElement);
+        }
+
+        public bool MoveToNextWord()
+        {
+            return MoveToNextCharacterOrWord(() => m_range.Move(UIA.TextUnit.TextUnit_Word, 1) == 1);
+        }
+
+        public bool MoveToPriorWord()
+        {
+            return MoveTo(() => m_range.Move(UIA.TextUnit.TextUnit_Word, -1) == -1, MoveToBeginningOfElement);
+        }
+
+        public bool MoveToNextLine()
+        {
+            return MoveByUnit(UIA.TextUnit.TextUnit_Line, 1);
+        }
+
+        public bool MoveToPriorLine()
+        {
+            return MoveByUnit(UIA.TextUnit.TextUnit_Line, -1);
+        }
+
+        public bool MoveToNextParagraph()
+        {
+            return MoveByUnit(UIA.TextUnit.TextUnit_Paragraph, 1);
+        }
+
+        public bool MoveToPriorParagraph()
+        {
+            return MoveByUnit(UIA.TextUnit.TextUnit_Paragraph, -1);
+        }
+
+        public bool MoveToNextPage()
+        {
+            return MoveByUnit(UIA.TextUnit.TextUnit_Page, 1);
+        }
+
+        public bool MoveToPriorPage()
+        {
+            return MoveByUnit(UIA.TextUnit.TextUnit_Page, -1);
+        }
+
+        // Lines, paragraphs and pages: collapse a selection, move, then let the tree navigator
+        // skip tree items that are neither selected nor focused (as MoveToBeginningOfLine/EndOfLine do).
+        private bool MoveByUnit(UIA.TextUnit textUnit, int count)
+        {
+            if (IsSelectingForward())
+            {
+                m_range.MoveStartToEnd();
+            }
+
+            bool didMove = m_range.Move(textUnit, count) == count;
+            if (didMove)
+            {
+                m_treeNavigator.AfterMove(ref m_range, count > 0);
+            }
+            return didMove;
+        }
+
         public bool MoveToBeginningOfLine()
         {
             bool didMove = m_range.BeginningOfLine();

@@ -59,7 +59,7 @@ namespace Edge
         {
             UIA.IUIAutomationTextRange3 scopeRange = m_range.CloneOrThrow();
 
-            if (direction == Ace.Ace_Direction.Ace_Direction_Next)
+            if (direction == Ace.Ace_Direction.Ace_Direction_Forward)
             {
                 // Move endpoint by one document unit to include text of one / last edited line at the end for find operations with null scope.
                 scopeRange.MoveEndpointByUnit(UIA.TextPatternRangeEndpoint.TextPatternRangeEndpoint_End, UIA.TextUnit.TextUnit_Document, 1);

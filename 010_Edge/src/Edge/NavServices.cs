@@ -203,7 +203,7 @@ namespace Edge
 
                 if (parentElement.CachedControlType == (int)UIAConstants.UIAControlType.Tree)
                 {
-                    return element;
+                    return parentElement;
                 }
 
                 element = parentElement;
@@ -231,6 +231,11 @@ namespace Edge
             // Condition based on internal testing recommendation for checking if an item is selected or focused.
             return new UIAConditions.UIACondition(UIAConstants.UIAPropertyID.HasKeyboardFocus, true) |
                 new UIAConditions.UIACondition(UIAConstants.UIAPropertyID.IsSelectionItemPatternAvailable, true);
+        }
+
+        internal static UIA.IUIAutomationTextRange3 RangeFromChildOrThrow(UIA.IUIAutomationTextPattern textPattern, UIA.IUIAutomationElement element)
+        {
+            return textPattern.RangeFromChildOrThrow(element);
         }
 
         internal static UIA.IUIAutomationTextRange3? GetRangeFromEnclosingElement(UIA.IUIAutomationTextRange3? range)

@@ -67,6 +67,79 @@ namespace Edge
             return SelectPrior(TextUnit.TextUnit_Paragraph);
         }
 
+        public byte[] SelectToBeginningOfLine()
+        {
+            return SelectTo(TextUnit.TextUnit_Line, -1);
+        }
+
+        public byte[] SelectToEndOfLine()
+        {
+            return SelectTo(TextUnit.TextUnit_Line, 1);
+        }
+
+        public byte[] SelectToBeginningOfDocument()
+        {
+            return SelectTo(TextUnit.TextUnit_Document, -1);
+        }
+
+        public byte[] SelectToEndOfDocument()
+        {
+            return SelectTo(TextUnit.TextUnit_Document, 1);
+        }
+
+        private byte[] SelectTo(TextUnit textUnit, int count)
+        {
+            if (m_range.IsDegenerate())
+            {
+                m_activeEndpoint = count > 0 ? TextPatternRangeEndpoint.TextPatternRangeEndpoint_End : TextPatternRangeEndpoint.TextPatternRangeEndpoint_Start;
+            }
+
+            try
+            {
+                return SelectToBoundary(textUnit, count);
+            }
+            catch (Exception)
+            {
+            }
+            return null;
+        }
+
+        // Moves the active endpoint to the start (count < 0) or end (count > 0) of the unit that encloses it.
+        private byte[] SelectToBoundary(TextUnit textUnit, int count)
+        {
+            var clonedRange = m_range.CloneOrThrow();
+
+            var unitRange = m_range.CloneOrThrow();
+            if (m_activeEndpoint == TextPatternRangeEndpoint.TextPatternRangeEndpoint_End)
+            {
+                unitRange.MoveStartToEnd();
+            }
+            else
+            {
+                unitRange.MoveEndToStart();
+            }
+            unitRange.ExpandToEnclosingUnit(textUnit);
+
+            var boundary = count > 0 ? TextPatternRangeEndpoint.TextPatternRangeEndpoint_End : TextPatternRangeEndpoint.TextPatternRangeEndpoint_Start;
+            m_range.MoveEndpointByRange(m_activeEndpoint, unitRange, boundary);
+            if (m_range.CompareEndpoints(m_activeEndpoint, clonedRange, m_activeEndpoint) == 0)
+            {
+                return null;
+            }
+
+            var result = DetermineSelectorResult(count);
+            var diffRange = IsSelectingForward() ? GetRangeDiffAtEnd(m_range, clonedRange) : GetRangeDiffAtStart(m_range, clonedRange);
+            if (diffRange == null)
+            {
+                throw new Exception("SelectToBoundary expected 'diffRange' not to be null");
+            }
+
+            var selectionRange = GetNormalizedRangeForSelection(textUnit);
+            selectionRange.Select();
+
+            return CreateSelectorOutput(result, ((IUIAutomationTextRange)diffRange).GetText());
+        }
+
         private byte[] SelectNext(TextUnit textUnit)
         {
             if (m_range.IsDegenerate())

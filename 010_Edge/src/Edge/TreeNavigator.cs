@@ -183,7 +183,7 @@ namespace Edge
             var descendants = GetTreeDescendants(condition);
             if (descendants == null)
                 return null;
-            foreach (IUIAutomationElement element in descendants.Iterate())
+            foreach (IUIAutomationElement element in descendants.ReverseIterate())
             {
                 var range = pattern.RangeFromChildOrThrow(element);
                 if (range.CompareStartToStart(m_range) < 0 && IsSelected(element))
