@@ -113,6 +113,12 @@ namespace Edge
             if (m_activeEndpoint == TextPatternRangeEndpoint.TextPatternRangeEndpoint_End)
             {
                 unitRange.MoveStartToEnd();
+
+                // A selection that ends where a unit starts ends in the unit before it.
+                if (!m_range.IsDegenerate())
+                {
+                    unitRange.MoveEndpointByUnit(TextPatternRangeEndpoint.TextPatternRangeEndpoint_Start, TextUnit.TextUnit_Character, -1);
+                }
             }
             else
             {
