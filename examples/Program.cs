@@ -12,6 +12,7 @@ namespace Examples
             {
                 case "log": return Log(input);
                 case "luis": return Luis(input);
+                case "edge": return EdgeCursor(input);
                 case "welteren": return Welteren(input);
                 default:
                     Console.Error.WriteLine("usage: examples <part> <input...>  (parts: see README)");

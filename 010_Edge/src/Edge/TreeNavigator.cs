@@ -30,7 +30,7 @@ namespace Edge
         {
             if (element == null)
                 throw new Exception($"IsSelected expected 'element' not to be null");
-            var pattern = element.GetCurrentPattern((int)UIAConstants.UIAPattern.SelectionItem) as IUIAutomationSelectionItemPattern;
+            var pattern = element.GetCurrentPattern((int)UIAConstants.UIAPatternID.SelectionItem) as IUIAutomationSelectionItemPattern;
             if (pattern == null)
                 return false;
             return pattern.CurrentIsSelected != 0;
