@@ -122,8 +122,19 @@ namespace UIAExtensions
             return true;
         }
 
-        public static IUIAutomationTextPattern FindTextPattern(this IUIAutomationElement element) =>
-            element.GetCurrentPattern((int)UIAPatternID.Text) as IUIAutomationTextPattern;
+        private static readonly Lazy<IUIAutomation> s_automation = new Lazy<IUIAutomation>(() => new CUIAutomation());
+
+        /// <summary>The text pattern of the element, else of its nearest ancestor that has one (the document or edit
+        /// holding it: 010 takes each element's text range from it with RangeFromChild).</summary>
+        public static IUIAutomationTextPattern FindTextPattern(this IUIAutomationElement element)
+        {
+            for (var current = element; current != null; current = s_automation.Value.RawViewWalker.GetParentElement(current))
+            {
+                if (current.GetCurrentPattern((int)UIAPatternID.Text) is IUIAutomationTextPattern pattern)
+                    return pattern;
+            }
+            return null;
+        }
 
         public static IUIAutomationTextPattern FindTextPatternOrThrow(this IUIAutomationElement element) =>
             element.FindTextPattern() ?? throw new InvalidOperationException("The element has no text pattern");
