@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using Interop.Ace;
 using Interop.UIAutomation;
+using UIAConstants;
 using WelteRen;
 using Xunit;
 
@@ -113,6 +114,43 @@ namespace Tests
         }
 
         [Fact]
+        public void ReadsTheTextAttributesAtTheCursor()
+        {
+            var (cursor, range) = CreateCursor(Doc, 6);
+            range.Attributes[(int)UIATextAttributeID.FontName] = "Segoe UI";
+            range.Attributes[(int)UIATextAttributeID.FontSize] = 10.5;
+            range.Attributes[(int)UIATextAttributeID.FontWeight] = 700;
+            range.Attributes[(int)UIATextAttributeID.IsItalic] = true;
+            range.Attributes[(int)UIATextAttributeID.UnderlineStyle] = 1;
+            range.Attributes[(int)UIATextAttributeID.IsSuperscript] = true;
+            range.Attributes[(int)UIATextAttributeID.StrikethroughStyle] = 3;
+            range.Attributes[(int)UIATextAttributeID.Culture] = 1033;
+
+            TextProperties properties = FatBuffers.CreateTextProperties(cursor.GetTextProperties());
+            Assert.Equal("Segoe UI", properties.FontName);
+            Assert.Equal(10, properties.FontSize);
+            Assert.Equal(FontWeightStyle.Bold, properties.FontWeight);
+            Assert.True(properties.IsItalic);
+            Assert.Equal(LineStyle.Single, properties.Underline);
+            Assert.True(properties.IsSuperscript);
+            Assert.False(properties.IsSubscript);
+            Assert.Equal(LineStyle.Double, properties.StrikeThrough);
+            Assert.Equal(1033, properties.Culture);
+
+            // Weights between the CSS steps round to bold above 500; a mixed value (not an int) is left out.
+            FontWeightStyle Weight(object weight)
+            {
+                range.Attributes[(int)UIATextAttributeID.FontWeight] = weight;
+                return FatBuffers.CreateTextProperties(cursor.GetTextProperties()).FontWeight;
+            }
+            Assert.Equal(FontWeightStyle.Bold, Weight(650));
+            Assert.Equal(FontWeightStyle.Normal, Weight(450));
+            Assert.Equal(FontWeightStyle.Normal, Weight(400));
+            Assert.Equal(FontWeightStyle.Thin, Weight(100));
+            Assert.Equal(FontWeightStyle.Any, Weight(new object()));
+        }
+
+        [Fact]
         public void ButtonOrLinkTextThatRendersNothingIsNotRenderable()
         {
             bool IsRenderable(string text) => IsRenderableText(null, text);
@@ -170,6 +208,8 @@ namespace Tests
         public string Text { get; }
 
         public List<(int, int)> Selected { get; } = new List<(int, int)>();
+
+        public Dictionary<int, object> Attributes { get; } = new Dictionary<int, object>();
 
         // Where each unit starts: characters, words (after spaces), lines and paragraphs (after '\n'); one page, one document.
         public List<int> Starts(TextUnit unit)
@@ -237,6 +277,8 @@ namespace Tests
         public (int, int) Span => (Start, End);
 
         public List<(int, int)> Selected => m_document.Selected;
+
+        public Dictionary<int, object> Attributes => m_document.Attributes;
 
         public static IUIAutomationTextRange3 Create(FakeDocument document, int start, int end)
         {
@@ -308,6 +350,8 @@ namespace Tests
                     int found = (int)args[1] != 0 ? scope.LastIndexOf((string)args[0], comparison) : scope.IndexOf((string)args[0], comparison);
                     return found < 0 ? null : Create(m_document, Start + found, Start + found + ((string)args[0]).Length);
                 }
+                case "GetAttributeValues":
+                    return ((int[])args[0]).Select(id => m_document.Attributes.TryGetValue(id, out object value) ? value : null).ToArray();
                 case "Select":
                     m_document.Selected.Add((Start, End));
                     return null;

@@ -290,8 +290,8 @@ namespace Edge
                 return false;
             }
 
-            int? itemCount = (int?)listItem.GetCachedPropertyValue((int)UIAConstants.UIAPropertyID.SizeOfSet);
-            int? itemPosition = (int?)listItem.GetCachedPropertyValue((int)UIAConstants.UIAPropertyID.PositionInSet);
+            int? itemCount = listItem.GetCachedPropertyValue((int)UIAConstants.UIAPropertyID.SizeOfSet) as int?;
+            int? itemPosition = listItem.GetCachedPropertyValue((int)UIAConstants.UIAPropertyID.PositionInSet) as int?;
             if (itemCount.HasValue && itemPosition.HasValue && (itemCount.Value == itemPosition.Value))
             {
                 return true;
