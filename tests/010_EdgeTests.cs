@@ -13,7 +13,7 @@ namespace Tests
 {
     // The Edge cursor works on a UIA text range of a document in Microsoft Edge. Without Windows UIA, these tests give the
     // cursor a text range over a plain string (lines end with '\n', words end after their spaces) and run the cursor's
-    // own moves, selections and find on it. Creating a cursor normally also creates the UIA client (a COM object that
+    // own moves, selections, find and text attributes on it. Creating a cursor normally also creates the UIA client (a COM object that
     // only Windows has), so the tests set up the cursor's fields the way its constructor does, without that client.
     public class Part_010_EdgeTests
     {
