@@ -12,6 +12,12 @@ namespace Examples
             {
                 case "log": return Log(input);
                 case "luis": return Luis(input);
+                case "update": return Update(input);
+                case "voices": return Voices(input);
+                case "faces": return Faces(input);
+                case "math": return Math(input);
+                case "gates": return Gates(input);
+                case "picturesmart": return PictureSmart(input);
                 case "edge": return EdgeCursor(input);
                 case "welteren": return Welteren(input);
                 default:

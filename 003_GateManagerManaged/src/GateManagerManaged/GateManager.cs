@@ -160,7 +160,7 @@ namespace GateManagerManaged
                 }
             }
 
-            if (localeChanged)
+            if (localeChanged && OperatingSystem.IsWindows())
             {
                 ReshowUI();
                 ReshowDiagUI();
@@ -174,11 +174,11 @@ namespace GateManagerManaged
         /// </summary>
         internal bool Destroy()
         {
-            _earlyAdopterProgramUIThread?.CloseWindow();
-            _earlyAdopterProgramUIThread = null;
-
-            _diagnosticUIThread?.CloseWindow();
-            _diagnosticUIThread = null;
+            // The UI thread types are WPF types: touch them only where the Windows desktop runtime is.
+            if (OperatingSystem.IsWindows())
+            {
+                CloseUIThreads();
+            }
 
             if (_taskQueryFeatureGateService != null)
             {
@@ -230,6 +230,15 @@ namespace GateManagerManaged
             _featureGateSettings = null;
 
             return true;
+        }
+
+        private void CloseUIThreads()
+        {
+            _earlyAdopterProgramUIThread?.CloseWindow();
+            _earlyAdopterProgramUIThread = null;
+
+            _diagnosticUIThread?.CloseWindow();
+            _diagnosticUIThread = null;
         }
 
         internal bool IsForProduct(string product, Version version)
@@ -492,7 +501,7 @@ namespace GateManagerManaged
 
                 if (_gateManagerConfig?.IsOnline == true && IsInteractiveUser)
                 {
-                    using (GateManagerFeatureGates gateManagerFeatureGates = new GateManagerFeatureGates(includeEAPFeatures: true, isInteractiveUser: IsInteractiveUser))
+                    using (GateManagerFeatureGates gateManagerFeatureGates = new GateManagerFeatureGates(isOnline: true, isInteractiveUser: IsInteractiveUser))
                     {
                         sendFeedback = gateManagerFeatureGates.AllowSendFeedback;
                     }
@@ -546,7 +555,7 @@ namespace GateManagerManaged
 
         private void OnEarlyAdopterProgramUIStateChanged(IntPtr hWnd, bool visible)
         {
-            InvokeUIStateChangedEventAsync(UIType.Diagnostics, hWnd, visible);
+            InvokeUIStateChangedEventAsync(UIType.EarlyAdopterProgram, hWnd, visible);
 
             // The WindowStateChanged event is raised from the UI thread Dispose method,
             // so it is enough to destroy here the object reference.
@@ -899,11 +908,11 @@ namespace GateManagerManaged
 
                 switch ((FeatureFlagStates)featureFlagState.Value)
                 {
-                    case FeatureFlagStates.ConnectionFailure:
+                    case FeatureFlagStates.NotAbleToDetermine:
                         Logging.FSLogWarning(LogGateManager.General, "Connection has failed. Keeping cached settings for feature - {0}", featureId);
                         continue;
 
-                    case FeatureFlagStates.NotFound:
+                    case FeatureFlagStates.NotDefined:
                         Logging.FSLog(LogGateManager.General, "feature flag is not defined, clear the cache - {0}", featureId);
                         serviceEnabled = null;
                         break;
