@@ -21,6 +21,7 @@ namespace Examples
                 case "gates": return Gates(input);
                 case "picturesmart": return PictureSmart(input);
                 case "uia": return Uia(input);
+                case "edge": return EdgeCursor(input);
                 case "welteren": return Welteren(input);
                 case "backupinfo": return BackupInfo(input);
                 case "report": return Report(input);
