@@ -134,7 +134,7 @@ public class Interop
         if (window != null)
         {
             selectedAction = (int)window.SelectedAction;
-            promptAnswered = result == true;
+            promptAnswered = result != null;
         }
         else
         {
