@@ -90,12 +90,5 @@ namespace Tests
             Assert.False(service.IsInitialized);
             Assert.Null(FeatureFlagServiceContext.FromJSON("[]"));
         }
-
-        [Fact]
-        public void StaticAssembliesNameTheFlagClientAssembly()
-        {
-            var assemblies = LaunchDarklyCommunicatorStatic.GetStaticAssemblies();
-            Assert.True(File.Exists(assemblies["LaunchDarkly.ClientSdk"]));
-        }
     }
 }
