@@ -40,7 +40,7 @@ namespace Examples
         private static int Log(string[] input)
         {
             using var listener = new PrintingListener();
-            Logging.FSLogInformation(ExampleComponent.General, input.Length > 0 ? input[0] : "{0}", input.Length > 1 ? input[1..] : new object[] { "hello" });
+            Logging.FSLogInformation(ExampleComponent.General, input.Length > 0 ? input[0] : "hello", input.Length > 1 ? input[1..] : Array.Empty<object>());
             return 0;
         }
     }
