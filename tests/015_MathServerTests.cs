@@ -37,6 +37,8 @@ namespace Tests
 
         [Theory]
         [InlineData("<math><mfrac><mn>1</mn><mi>x</mi></mfrac></math>", "1 over x", "⠹⠂⠌⠭⠼")]
+        [InlineData("<math><mfrac><mrow><mi>a</mi><mo>+</mo><mi>b</mi></mrow><mn>7</mn></mfrac><mo>=</mo><mn>12</mn></math>",
+            "fraction a plus b over 7 end fraction equals 12", "⠹⠁⠬⠃⠌⠶⠼⠀⠨⠅⠀⠼⠂⠆")]
         [InlineData("<math><mroot><mn>8</mn><mn>3</mn></mroot><mo>=</mo><msqrt><mn>4</mn></msqrt></math>",
             "root index 3 of 8 end root equals square root of 4 end root", "⠣⠒⠜⠦⠻⠀⠨⠅⠀⠜⠲⠻")]
         [InlineData(Table, "table with 2 rows and 2 columns: row: 1 2; row: a;", "⠼⠂⠀⠼⠆⠀\n⠁")]

@@ -4,8 +4,8 @@ namespace MathServer
 {
     /// <summary>
     /// Finds the node of the language file that words an element or an attribute of it. A node may hold
-    /// a child per element type (attributes only) and a child per description context (Focused, InContext)
-    /// that words it differently there.
+    /// a child per element type (attributes only), a child per description context (Focused, InContext)
+    /// that words it differently there, and in that a child per element simplicity (Complex, ...).
     /// </summary>
     internal class LanguageNodeFinder
     {
@@ -21,7 +21,7 @@ namespace MathServer
         public XmlNode GetNode(Element element, DescriptionContext descriptionContext)
         {
             if (element == null) return null;
-            return ForContext(m_languageDocument.SelectSingleNode(m_xpathBase + element.type), descriptionContext);
+            return ForContext(m_languageDocument.SelectSingleNode(m_xpathBase + element.type), element, descriptionContext);
         }
 
         public XmlNode GetNodeByName(string attributeName, Element element, DescriptionContext descriptionContext)
@@ -30,13 +30,14 @@ namespace MathServer
             XmlNode node = m_languageDocument.SelectSingleNode(m_xpathBase + attributeName);
             if (node == null) return null;
             node = node.SelectSingleNode(element.type.ToString()) ?? node;
-            return ForContext(node, descriptionContext);
+            return ForContext(node, element, descriptionContext);
         }
 
-        private static XmlNode ForContext(XmlNode node, DescriptionContext descriptionContext)
+        private static XmlNode ForContext(XmlNode node, Element element, DescriptionContext descriptionContext)
         {
             if (node == null) return null;
-            return node.SelectSingleNode(descriptionContext.ToString()) ?? node;
+            node = node.SelectSingleNode(descriptionContext.ToString()) ?? node;
+            return node.SelectSingleNode(element.data.ElementSimplicity.ToString()) ?? node;
         }
     }
 }
