@@ -30,7 +30,9 @@ namespace Tests
         {
             m_gates = new GateTestFiles("{\"JAWS.PictureSmartAI\":true,\"JAWS.PictureSmartChat\":true,\"JAWS.PictureSmartGeminiChat\":true}", "JAWS");
             m_gates.Config("JAWS", true); // the JAWS settings files go at the end; none now, so Init waits for the flags
-            File.Delete(FeatureGateSettingsFactory.GetSettingsFilePath("JAWS", new Version(1, 0), true));
+            string jawsSettings = FeatureGateSettingsFactory.GetSettingsFilePath("JAWS", new Version(1, 0), true);
+            if (File.Exists(jawsSettings))
+                File.Delete(jawsSettings);
             m_server = new PictureSmartServer(FreePort(), "20.0");
             m_server.Start();
         }
@@ -156,11 +158,16 @@ namespace Tests
 
             var context = new tagRECT { left = 0, top = 0, right = 200, bottom = 120 };
             var control = new tagRECT { left = 40, top = 30, right = 140, bottom = 70 };
+            if (OperatingSystem.IsLinux())
+                X11Screen.Paint((0, 0, 200, 120, 0xFFFFFF), (40, 30, 100, 40, 0x1EA01E)); // a green button in a white window
             Commands.SendAILabelRequestAsync(context, control, "button");
 
             Assert.True(m_sink.Labels.TryTake(out var label, Wait));
             Assert.Equal(PSAILabelStatus.PSAILabelStatus_OK, label.Status);
-            Assert.EndsWith(" button", label.Label);
+            if (OperatingSystem.IsLinux())
+                Assert.Equal("Green button", label.Label); // the colour inside the red frame, not the context's
+            else
+                Assert.EndsWith(" button", label.Label);
             Assert.Equal("button", label.Type);
             Assert.Contains(label.State, new[] { "enabled", "disabled" });
         }
@@ -266,6 +273,31 @@ namespace Tests
             public void OnAILabelProcessing() { }
             public void OnAILabelResponse(PSAILabelStatus status, string label, string type, string state) { Labels.Add((status, label, type, state)); }
             public void OnQueryEnabled(out int enabled) { enabled = Enabled; }
+        }
+    }
+
+    /// <summary>Draws filled rectangles (x, y, width, height, 0xRRGGBB) straight onto the X display's root window. The
+    /// connection stays open: Xvfb clears the screen when its last client leaves.</summary>
+    internal static class X11Screen
+    {
+        [System.Runtime.InteropServices.DllImport("libX11.so.6")] private static extern IntPtr XOpenDisplay(string name);
+        [System.Runtime.InteropServices.DllImport("libX11.so.6")] private static extern IntPtr XDefaultRootWindow(IntPtr display);
+        [System.Runtime.InteropServices.DllImport("libX11.so.6")] private static extern IntPtr XDefaultGC(IntPtr display, int screen);
+        [System.Runtime.InteropServices.DllImport("libX11.so.6")] private static extern int XSetForeground(IntPtr display, IntPtr gc, nuint colour);
+        [System.Runtime.InteropServices.DllImport("libX11.so.6")] private static extern int XFillRectangle(IntPtr display, IntPtr window, IntPtr gc, int x, int y, uint width, uint height);
+        [System.Runtime.InteropServices.DllImport("libX11.so.6")] private static extern int XSync(IntPtr display, bool discard);
+
+        public static void Paint(params (int X, int Y, int Width, int Height, int Colour)[] rectangles)
+        {
+            IntPtr display = XOpenDisplay(null);
+            Assert.NotEqual(IntPtr.Zero, display);
+            IntPtr root = XDefaultRootWindow(display), gc = XDefaultGC(display, 0);
+            foreach (var r in rectangles)
+            {
+                XSetForeground(display, gc, (nuint)r.Colour);
+                XFillRectangle(display, root, gc, r.X, r.Y, (uint)r.Width, (uint)r.Height);
+            }
+            XSync(display, false);
         }
     }
 

@@ -59,7 +59,7 @@ namespace PictureSmartService
                     for (int x = 0; x < width; x++)
                     {
                         int i = (y * width + x) * 3;
-                        if (rgb[i] >= 180 && rgb[i + 1] <= 80 && rgb[i + 2] <= 80)
+                        if (Nearest(rgb[i], rgb[i + 1], rgb[i + 2]) == "red") // JPEG darkens and blurs the thin frame
                         {
                             left = Math.Min(left, x); right = Math.Max(right, x);
                             top = Math.Min(top, y); bottom = Math.Max(bottom, y);
