@@ -9,7 +9,8 @@ namespace AccessibleUIFramework.Controls
    {
       public AccessibleComboBox()
       {
-         SystemParameters.StaticPropertyChanged += OnSystemParametersStaticPropertyChanged;
+         Loaded += OnLoaded;
+         Unloaded += OnUnloaded;
          IsEnabledChanged += OnIsEnabledChanged;
          UpdateForgroundBrush();
       }
@@ -39,6 +40,18 @@ namespace AccessibleUIFramework.Controls
          {
             UpdateForgroundBrush();
          }
+      }
+
+      private void OnLoaded(object sender, RoutedEventArgs e)
+      {
+         SystemParameters.StaticPropertyChanged -= OnSystemParametersStaticPropertyChanged;
+         SystemParameters.StaticPropertyChanged += OnSystemParametersStaticPropertyChanged;
+         UpdateForgroundBrush();
+      }
+
+      private void OnUnloaded(object sender, RoutedEventArgs e)
+      {
+         SystemParameters.StaticPropertyChanged -= OnSystemParametersStaticPropertyChanged;
       }
 
       private void OnIsEnabledChanged(object sender, DependencyPropertyChangedEventArgs e)
