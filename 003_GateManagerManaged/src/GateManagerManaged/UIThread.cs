@@ -89,7 +89,8 @@ namespace GateManagerManaged
                 }
 
                 // Calling back to user from this thread, not from window thread.
-                _ = System.Threading.Tasks.Task.Run(() => WindowStateChanged?.Invoke(WindowHandle, false))
+                IntPtr closedHandle = WindowHandle;
+                _ = System.Threading.Tasks.Task.Run(() => WindowStateChanged?.Invoke(closedHandle, false))
                     .ConfigureAwait(continueOnCapturedContext: false);
 
                 WindowHandle = IntPtr.Zero;
