@@ -74,6 +74,7 @@ public class EventHelper
         catch (COMException ex) 
         {
             SyraRex.Logging.FSLogError(LogSpeechControl.General, $"Callback method:{eventMethod.Method.GetType()} because of (HRESULT) 0x{ex.HResult:X}-{ex.Message}");
+            retCode = ex.ErrorCode;
         }
         catch (System.Exception ex)
         {
