@@ -173,9 +173,20 @@ namespace GenericUIA
             if (m_ChangeEventHandler != null)
             {
                 m_ChangeEventHandler.ReleaseCallbacks();
+
+                try
+                {
+                    IUIAutomationElement element = m_UIA.GetRootElement();
+                    m_UIA.RemovePropertyChangedEventHandler(element, m_ChangeEventHandler);
+                    m_UIA.RemoveAutomationEventHandler(UIA_SelectionItem_ElementSelectedEventId, element, m_ChangeEventHandler);
+                    m_UIA.RemoveAutomationEventHandler(UIA_LayoutInvalidatedEventId, element, m_ChangeEventHandler);
+                    m_UIA.RemoveStructureChangedEventHandler(element, m_ChangeEventHandler);
+                }
+                catch (Exception)
+                {
+                }
             }
 
-            m_UIA.RemoveAllEventHandlers();
             m_ChangeEventHandler = null;
         }
     }
