@@ -357,14 +357,16 @@ namespace GenericUIA
         public bool NavigateToFirstElement()
         {
             NavTimeoutSetter();
-            IUIAutomationElement? element = SearchFirstElementInTree(m_element!);
-            if(element == null) {
+            try {
+                IUIAutomationElement? element = SearchFirstElementInTree(m_element!);
+                if(element == null) {
+                    return false;
+                }
+                _ = MoveToElementAndUpdatePosition(element);
+                return true;
+            } finally {
                 ResetNavTimeoutSetter();
-                return false;
             }
-            _ = MoveToElementAndUpdatePosition(element);
-            ResetNavTimeoutSetter();
-            return true;
         }
 
         private IUIAutomationElement? SearchLastElementInTree(IUIAutomationElement element) {
@@ -392,14 +394,16 @@ namespace GenericUIA
         public bool NavigateToLastElement()
         {
             NavTimeoutSetter();
-            IUIAutomationElement? element = SearchLastElementInTree(m_element!);
-            if(element == null) {
+            try {
+                IUIAutomationElement? element = SearchLastElementInTree(m_element!);
+                if(element == null) {
+                    return false;
+                }
+                _ = MoveToElementAndUpdatePosition(element);
+                return true;
+            } finally {
                 ResetNavTimeoutSetter();
-                return false;
             }
-            _ = MoveToElementAndUpdatePosition(element);
-            ResetNavTimeoutSetter();
-            return true;
         }
 
      // ContainerEnd elements are sentinels in C++ LCA. They are synthetic (not wanted by IsWantedElement filter)
@@ -462,27 +466,28 @@ namespace GenericUIA
             }
 
             NavTimeoutSetter();
+            try {
+                IUIAutomationElement? searchElement = SearchNextElementInTree(m_element, true);
 
-            IUIAutomationElement? searchElement = SearchNextElementInTree(m_element, true);
+                while(searchElement != null) {
+                    if(IsWantedElement(searchElement)) {
+                        m_element = searchElement;
 
-            while(searchElement != null) {
-                if(IsWantedElement(searchElement)) {
-                    m_element = searchElement;
+                        // Update position after m_element has been updated
+                        m_PositionContainer.UpdatePositionInfo(0);
 
-                    // Update position after m_element has been updated
-                    m_PositionContainer.UpdatePositionInfo(0);
-
-                    ResetNavTimeoutSetter();
-                    return true;
-                } else {
-                    searchElement = SearchNextElementInTree(searchElement, true);
+                        return true;
+                    } else {
+                        searchElement = SearchNextElementInTree(searchElement, true);
+                    }
                 }
+
+                SetContainerEndStatusIfApplicable();
+
+                return false;
+            } finally {
+                ResetNavTimeoutSetter();
             }
-
-            SetContainerEndStatusIfApplicable();
-
-            ResetNavTimeoutSetter();
-            return false;
         }
 
         private IUIAutomationElement? SearchPreviousElementInTree(IUIAutomationElement element, bool ShouldUpdateContainers = false) {
@@ -528,26 +533,27 @@ namespace GenericUIA
             }
 
             NavTimeoutSetter();
+            try {
+                IUIAutomationElement? searchElement = SearchPreviousElementInTree(m_element, true);
 
-            IUIAutomationElement? searchElement = SearchPreviousElementInTree(m_element, true);
+                while(searchElement != null) {
 
-            while(searchElement != null) {
+                    if(IsWantedElement(searchElement)) {
+                        m_element = searchElement;
 
-                if(IsWantedElement(searchElement)) {
-                    m_element = searchElement;
+                        // Update position after m_element has been updated
+                        m_PositionContainer.UpdatePositionInfo(0);
 
-                    // Update position after m_element has been updated
-                    m_PositionContainer.UpdatePositionInfo(0);
-
-                    ResetNavTimeoutSetter();
-                    return true;
-                } else {
-                    searchElement = SearchPreviousElementInTree(searchElement, true);
+                        return true;
+                    } else {
+                        searchElement = SearchPreviousElementInTree(searchElement, true);
+                    }
                 }
-            }
 
-            ResetNavTimeoutSetter();
-            return false;
+                return false;
+            } finally {
+                ResetNavTimeoutSetter();
+            }
         }
 
         private IUIAutomationElement? GetFirstChildElement(IUIAutomationElement element, ContainerStatus elementContainerStatus = ContainerStatus.NoContainer, bool ShouldUpdateContainers = false) {
@@ -907,17 +913,18 @@ namespace GenericUIA
             }
 
             NavTimeoutSetter();
+            try {
+                IUIAutomationElement rootElement = m_element;
+                IUIAutomationElement? parentElement = GetParentElement(m_element, MoveDirection.Next, ContainerStatus.NoContainer, false);
+                while(parentElement != null) {
+                    rootElement = parentElement;
+                    parentElement = GetParentElement(parentElement, MoveDirection.Next, ContainerStatus.NoContainer, false);
+                }
 
-            IUIAutomationElement rootElement = m_element;
-            IUIAutomationElement? parentElement = GetParentElement(m_element, MoveDirection.Next, ContainerStatus.NoContainer, false);
-            while(parentElement != null) {
-                rootElement = parentElement;
-                parentElement = GetParentElement(parentElement, MoveDirection.Next, ContainerStatus.NoContainer, false);
+                return rootElement;
+            } finally {
+                ResetNavTimeoutSetter();
             }
-
-            ResetNavTimeoutSetter();
-
-            return rootElement;
         }
 
         public void RefreshVirtualCursorContainers()
