@@ -734,7 +734,7 @@ namespace GenericUIA
 					return true;
 			}
 
-			if ((int)element.GetCachedPropertyValue((int) UIAConstants.UIAPropertyID.LandmarkType) != 0)
+			if ((element.GetCachedPropertyValue((int) UIAConstants.UIAPropertyID.LandmarkType) as int? ?? 0) != 0)
 			{
 				return true;
 			}

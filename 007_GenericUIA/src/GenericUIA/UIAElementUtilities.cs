@@ -394,7 +394,7 @@ namespace GenericUIA
             if (element == null)
                 return false;
 
-            UIAConstants.UIALandmarkType? type = (UIAConstants.UIALandmarkType)element.GetCachedPropertyValue((int)UIAConstants.UIAPropertyID.LandmarkType);
+            UIAConstants.UIALandmarkType? type = (UIAConstants.UIALandmarkType?)(element.GetCachedPropertyValue((int)UIAConstants.UIAPropertyID.LandmarkType) as int?);
 
             switch (type)
             {
