@@ -28,7 +28,18 @@ internal class VideoCapture :
 
     public IVideoFrame? GetFrame()
     {
+        if (!_capture.Grab())
+        {
+            return null;
+        }
+
         Mat mat = _capture.RetrieveMat();
+        if (mat.Empty())
+        {
+            mat.Dispose();
+            return null;
+        }
+
         return new VideoFrame(mat);
     }
 
