@@ -95,6 +95,7 @@ namespace Tests
             Assert.Equal("beta\n", output.Text);
             Assert.Equal(SelectorResult.SliceStart, output.Result);
             Assert.Equal("alpha ", cursor.SelectedText);
+            Assert.Equal("alpha ", Decode(cursor.SelectPriorWord()).Text); // the selection shrinks to nothing
         }
 
         [Fact]

@@ -134,7 +134,7 @@ namespace Edge
             }
 
             var result = DetermineSelectorResult(count);
-            var diffRange = IsSelectingForward() ? GetRangeDiffAtEnd(m_range, clonedRange) : GetRangeDiffAtStart(m_range, clonedRange);
+            var diffRange = m_activeEndpoint == TextPatternRangeEndpoint.TextPatternRangeEndpoint_End ? GetRangeDiffAtEnd(m_range, clonedRange) : GetRangeDiffAtStart(m_range, clonedRange);
             if (diffRange == null)
             {
                 throw new Exception("SelectToBoundary expected 'diffRange' not to be null");
@@ -188,7 +188,7 @@ namespace Edge
             }
 
             var result = DetermineSelectorResult(count);
-            var diffRange = IsSelectingForward() ? GetRangeDiffAtEnd(m_range, clonedRange) : GetRangeDiffAtStart(m_range, clonedRange);
+            var diffRange = m_activeEndpoint == TextPatternRangeEndpoint.TextPatternRangeEndpoint_End ? GetRangeDiffAtEnd(m_range, clonedRange) : GetRangeDiffAtStart(m_range, clonedRange);
             if (diffRange == null)
             {
                 throw new Exception("Select expected 'newRange' not to be null");
