@@ -108,7 +108,7 @@ namespace Edge
             m_range.MoveEndToStart(range);
             m_range.MoveStartToStart(range);
             m_range.MoveEndpointByUnit(TextPatternRangeEndpoint.TextPatternRangeEndpoint_Start, TextUnit.TextUnit_Character, -1);
-            m_range.MoveStartToEnd();
+            m_range.MoveEndToStart();
         }
         private void MoveAfterTree()
         {
