@@ -27,7 +27,7 @@ namespace VoiceAssistant.Clients.ZoomText
             string? value = EntityHelper.GetLastEntity(entities, ChangeZoomLevelEntities.number)
                 ?? EntityHelper.GetFirstEntity(entities, ChangeZoomLevelEntities.zoomLevel)?.TrimEnd('x', 'X');
 
-            if (!double.TryParse(value, out double zoomLevel))
+            if (!double.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double zoomLevel))
             {
                 if (intentHandlerCallbacks?.EnableDiagnosticOutput == true)
                 {
