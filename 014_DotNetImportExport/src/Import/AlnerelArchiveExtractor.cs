@@ -60,10 +60,10 @@ namespace DotNetImportExport.Import
             if (_archive != null)
             {
                 _archive.ExtractToDirectory(folder);
-                return false;
+                return true;
             }
 
-            return true;
+            return false;
         }
 
         private ZipArchive? _archive = null;
@@ -108,7 +108,7 @@ namespace DotNetImportExport.Import
 
             try
             {
-                _zipToOpen = new FileStream(ArchivePath, FileMode.Open);
+                _zipToOpen = new FileStream(ArchivePath, FileMode.Open, FileAccess.Read, FileShare.Read);
             }
             catch (Exception e)
             {
