@@ -137,6 +137,10 @@ namespace Tests
             Assert.Null(Ini(UserJcf, "Options", "UserOnly"));
             Assert.False(File.Exists(Path.Combine(UserRoot, "Settings", "enu", "notes.txt")));
             Assert.Equal("archive", Ini(SharedIni, "Options", "Verbosity"));
+
+            Directory.Delete(Path.Combine(UserRoot, "Settings"), true); // a user root with no settings yet
+            AssertCode("Success", Import("overwrite"));
+            Assert.Equal("archive", Ini(UserJcf, "Options", "Speed"));
         }
 
         [Fact]

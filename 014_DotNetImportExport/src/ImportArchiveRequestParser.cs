@@ -118,7 +118,7 @@ namespace DotNetImportExport
                 try
                 {
                     Logging.FSLogInformation(Logger.General, "Parsing file selection:" + settingsXml);
-                    var list = XDocument.Parse(settingsXml).Descendants("File").Where(file => Utilities.RequiredValue(file.Attribute("selected"), "selected") != "yes" && Utilities.RequiredValue(file.Attribute("selected"), "selected") != "true" && Utilities.RequiredValue(file.Attribute("selected"), "selected") != "1");
+                    var list = XDocument.Parse(settingsXml).Descendants("File").Where(file => Utilities.RequiredValue(file.Attribute("selected"), "selected") != "yes" && Utilities.RequiredValue(file.Attribute("selected"), "selected") != "true" && Utilities.RequiredValue(file.Attribute("selected"), "selected") != "1").ToList();
                     changedSettings = list;
                 }
                 catch(Exception ex)
@@ -375,7 +375,7 @@ namespace DotNetImportExport
                     return ReturnResult(ImportErrors.SettingsFolderInUse, "One or more files in the user settings are lock" + e.Message, e);
                 }
 
-                if(_reconcillationOption.Equals("overwrite"))
+                if(_reconcillationOption.Equals("overwrite") && Directory.Exists(userRootSettingsFolder))
                 {
                     try
                     {
