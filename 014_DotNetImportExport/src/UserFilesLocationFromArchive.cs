@@ -103,6 +103,7 @@ namespace DotNetImportExport
                 // ALNEREL archives can be Schema1 (flat layout) or Schema2 (user/shared/voiceassistant roots). 
                 if (Directory.Exists(userFolder) || Directory.Exists(sharedFolder))
                 {
+                    Constants.archiveType = Constants.ArchiveType.Schema2;
                     _pathsMap.Add("$userroot", userFolder);
                     _pathsMap.Add("$sharedroot", sharedFolder);
                     _pathsMap.Add("$voiceassistantroot", voiceAssistantFolder);
