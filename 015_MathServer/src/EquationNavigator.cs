@@ -526,6 +526,7 @@ namespace MathServer
                 return true;
             }
 
+            Initialize();
             SetCurrentToElement(before);
             return false;
         }
