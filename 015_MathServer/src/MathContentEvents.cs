@@ -549,7 +549,8 @@ namespace MathServer {
       try {
         System.Runtime.InteropServices.ComTypes.ITypeLib typeLib;
 
-        var hr = User32.LoadTypeLibEx("MathServer.tlb",
+        var hr = User32.LoadTypeLibEx(System.IO.Path.Combine(
+          System.IO.Path.GetDirectoryName(GetType().Assembly.Location) ?? "", "MathServer.tlb"),
           User32.REGKIND.REGKIND_NONE, out typeLib);
 
         if (hr < 0) {
