@@ -767,6 +767,7 @@ namespace MathServer {
       }
 
       // so so long as we successfully parse nothing, we succeed.
+      m_parser.value = null;
       if(Match(ref it, m_parser)) {
         return false;
       }
