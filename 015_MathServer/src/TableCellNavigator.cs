@@ -237,6 +237,7 @@ namespace MathServer {
       // This method sets the current index of the navigator using the column as
       // it would be without considering spans in the current row. We need to convert
       // that to the real index accounting for any spans that might exist.
+      m_column = m_table[m_row].childCount - 1;
       for(int ii = 0; ii < m_table[m_row].childCount; ii++) {
         spannedIndex -= m_table[m_row][ii].data.TableColumnSpan;
         if(spannedIndex <= 0) {
