@@ -85,8 +85,9 @@ public class BlazeFaceDetector : IFaceDetector {
   ///   Find faces in the image from the MemoryStream.
   /// </summary>
   public IList<FaceWithFeatures> FindFaces(MemoryStream memoryStream, float [] confThreshold, long []maxDetections, float []iouThreshold) {
+    using var image = MLImage.CreateFromStream(memoryStream);
     var sampleData = new ImageInputData {
-      Image          = MLImage.CreateFromStream(memoryStream),
+      Image          = image,
       Threshold      = confThreshold,
       MaxDetections  = maxDetections,
       IouThreshold   = iouThreshold,
