@@ -23,7 +23,7 @@ public class OnnxModelConfigurator {
                                                        ImageSettings.imageHeight, "Image", Microsoft.ML.Transforms.Image.ImageResizingEstimator.ResizingKind.Fill,
                                                        Microsoft.ML.Transforms.Image.ImageResizingEstimator.Anchor.Center
                                                       )
-                              .Append(_mlContext.Transforms.ExtractPixels(onnxModel.ModelInput[0], colorsToExtract: Microsoft.ML.Transforms.Image.ImagePixelExtractingEstimator.ColorBits.Rgb, offsetImage: -1f, scaleImage:(2f/255f)))
+                              .Append(_mlContext.Transforms.ExtractPixels(onnxModel.ModelInput[0], colorsToExtract: Microsoft.ML.Transforms.Image.ImagePixelExtractingEstimator.ColorBits.Rgb, offsetImage: 127.5f, scaleImage:(2f/255f)))
                               .Append(_mlContext.Transforms.ApplyOnnxModel(onnxModel.ModelOutput, onnxModel.ModelInput,
                                                                             onnxModel.ModelPath));
 
