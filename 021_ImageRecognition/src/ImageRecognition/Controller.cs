@@ -337,12 +337,21 @@ namespace ImageRecognition
 
     private async void AnalyzeStream(MemoryStream ms, bool isJpeg, Interop.ImageRecognition.PSServiceOptions serviceOptions, string scriptName, string additionalInfo = "", string prelimQuestion = "")
     {
-      if (!m_requestInProgress)
+      bool claimed = false;
+      lock (m_timerLock)
+      {
+        if (!m_requestInProgress)
+        {
+          m_requestInProgress = true;
+          claimed = true;
+        }
+      }
+      if (claimed)
       {
         await ProcessMemoryStream(ms, isJpeg, serviceOptions, scriptName, additionalInfo, prelimQuestion);
+        m_requestInProgress = false;
       }
       ms?.Dispose();
-      m_requestInProgress = false;
     }
 
     private MemoryStream SaveAsMemoryStream(Image imgInput)
