@@ -322,7 +322,11 @@ namespace ImageRecognition
                 Logging.FSLogError(Logger.Controller, ex);
             }
 
-            StartProgressTimer();
+            lock (_timerLock)
+            {
+                if (_requestInProgress)
+                    StartProgressTimer();
+            }
         }
 
         internal class LabelResponse
