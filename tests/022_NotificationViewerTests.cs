@@ -129,7 +129,10 @@ namespace Tests
         {
             var history = Get<HistoryViewModel>();
             history.IsActive = true;
+            bool detailsStateChanged = false;
+            history.ViewNotificationDetailsCommand.CanExecuteChanged += (_, _) => detailsStateChanged = true;
             history.SelectedNotification = history.NotificationHistory.Single(n => n.Id == "1");
+            Assert.True(detailsStateChanged); // the details button follows the selection
             NotificationData shown = null;
             Answer<ViewNotificationDetailMessage>(_ => shown = m_messenger.Send<NotificationDetailDataRequestMessage>());
 

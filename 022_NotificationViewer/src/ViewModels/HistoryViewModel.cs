@@ -159,7 +159,11 @@ namespace NotificationViewer.ViewModels
         public NotificationData? SelectedNotification
         {
             get => m_selectedNotification;
-            set => SetProperty(ref m_selectedNotification, value);
+            set
+            {
+                SetProperty(ref m_selectedNotification, value);
+                (ViewNotificationDetailsCommand as IRelayCommand)?.NotifyCanExecuteChanged();
+            }
         }
 
         /// <summary>
