@@ -47,7 +47,7 @@ namespace CydaVan.ReportDetails.DataCollectors
             {
                 try
                 {
-                    var performanceCounter = new PerformanceCounter("Process", "% Processor Time", process.ProcessName);
+                    var performanceCounter = new PerformanceCounter("Process", "% Processor Time", GetInstanceName(process));
                     performanceCounter.NextValue();
                     m_processesPerformanceCounters.Add(process.Id, performanceCounter);
                 }
@@ -57,6 +57,29 @@ namespace CydaVan.ReportDetails.DataCollectors
                         "Unable to create performance counter for {0}.\n Error Message: {1} ", process.ProcessName, e);
                 }
             }
+        }
+
+        private static string GetInstanceName(Process process)
+        {
+            var category = new PerformanceCounterCategory("Process");
+            foreach (var instanceName in category.GetInstanceNames())
+            {
+                if (!instanceName.StartsWith(process.ProcessName))
+                    continue;
+
+                try
+                {
+                    using (var idCounter = new PerformanceCounter("Process", "ID Process", instanceName, true))
+                    {
+                        if ((int)idCounter.RawValue == process.Id)
+                            return instanceName;
+                    }
+                }
+                catch (System.InvalidOperationException)
+                {
+                }
+            }
+            return process.ProcessName;
         }
 
         public double GetProcessCpuUsage(int processId)
