@@ -50,7 +50,7 @@ namespace VoiceInstallerClient
                     }
 
                     //Check to see if we are exiting
-                    if (string.Compare(serverCommandParts[0].ToLower(), "exit") == 0)
+                    if (serverCommandParts.Length == 0 || string.Compare(serverCommandParts[0].ToLower(), "exit") == 0)
                     {
                         break;
                     }
