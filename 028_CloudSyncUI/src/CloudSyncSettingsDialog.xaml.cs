@@ -148,6 +148,7 @@ namespace CloudSyncUI
 
         private void OnCancelButtonClick(object sender, RoutedEventArgs e)
         {
+            _customSettingsUpdated = false;
             Close();
         }
     }
