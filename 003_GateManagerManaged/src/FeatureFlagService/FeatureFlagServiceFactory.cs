@@ -20,13 +20,13 @@ internal class FeatureFlagServiceFactory
     {
         if (string.IsNullOrEmpty(product))
         {
-            Logging.FSLogError((LogComponent)LogGateManager.General, "Override: Product name is not set.");
+            Logging.FSLogError(LogGateManager.General, "Override: Product name is not set.");
             return;
         }
 
         if (version == null)
         {
-            Logging.FSLogError((LogComponent)LogGateManager.General, "Override: Version is not set.");
+            Logging.FSLogError(LogGateManager.General, "Override: Version is not set.");
             return;
         }
 
@@ -53,18 +53,18 @@ internal class FeatureFlagServiceFactory
 
         if (_overrides == null)
         {
-            Logging.FSLogError((LogComponent)LogGateManager.General, "Override: Overrides dictionary is not set.");
+            Logging.FSLogError(LogGateManager.General, "Override: Overrides dictionary is not set.");
             return;
         }
 
         if (!_overrides.ContainsKey(product))
         {
-            Logging.FSLogError((LogComponent)LogGateManager.General, "Override: Overrides does not contain product name.");
+            Logging.FSLogError(LogGateManager.General, "Override: Overrides does not contain product name.");
             return;
         }
         if (!_overrides[product].ContainsKey(version))
         {
-            Logging.FSLogError((LogComponent)LogGateManager.General, "Override: Product does not contain version.");
+            Logging.FSLogError(LogGateManager.General, "Override: Product does not contain version.");
             return;
         }
 

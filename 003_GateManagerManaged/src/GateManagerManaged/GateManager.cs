@@ -906,7 +906,7 @@ namespace GateManagerManaged
                 string featureId = featureFlagState.Key;
                 bool? serviceEnabled = null;
 
-                switch ((FeatureFlagStates)featureFlagState.Value)
+                switch (featureFlagState.Value)
                 {
                     case FeatureFlagStates.NotAbleToDetermine:
                         Logging.FSLogWarning(LogGateManager.General, "Connection has failed. Keeping cached settings for feature - {0}", featureId);
