@@ -238,9 +238,9 @@ namespace FeatureFlagService
             string useName = product.StartsWith("Test", StringComparison.CurrentCultureIgnoreCase) ? product : defaultName;
             Version useVersion = new Version();
             // If this is one of the standard productions, use the product name and version rather than Fusion.
-            foreach (string erroneousProductName in productNamesUsingDefaultAppInfo)
+            foreach (string standardProductName in productNamesUsingDefaultAppInfo)
             {
-                if (string.Compare(product, erroneousProductName, StringComparison.OrdinalIgnoreCase) == 0)
+                if (string.Compare(product, standardProductName, StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     useName = product;
                     useVersion = version;
