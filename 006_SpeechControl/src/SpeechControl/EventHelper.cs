@@ -39,7 +39,7 @@ public class EventHelper
     /// Invokes the method synchronously and wait on it for a few seconds to allow the client's callback method to respond.
     /// </summary>
     /// <remarks>
-    /// Step 1: Where an event should NOT hold up the return of the method from the VA, this wrapper method will be used to fire the event code on a separate thread and return immediately.
+    /// Where an event should NOT hold up the return of the method from the VA, this wrapper method will be used to fire the event code on a separate thread and return immediately.
     /// Where an event where hold up the return of the method from the VA, this wrapper method will be used to fire the event code synchronously on the calling thread.
     /// Any exceptions fired in the event handler on the product side should be caught and handled by the product.
     /// Where the exception may involve session state, the VA should consider stopping the session and VA to prevent a crash.

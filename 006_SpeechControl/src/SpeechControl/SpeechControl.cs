@@ -94,7 +94,7 @@ namespace SpeechControl
 
             if (_zoomTextClient != null)
             {
-                Marshal.ThrowExceptionForHR(-2075193335);
+                Marshal.ThrowExceptionForHR((int)SpeechControlHResults.E_CLIENT_ALREADY_ATTACHED);
             }
 
             try
@@ -135,7 +135,7 @@ namespace SpeechControl
 
             if (_jawsClient != null)
             {
-                Marshal.ThrowExceptionForHR(-2075193335);
+                Marshal.ThrowExceptionForHR((int)SpeechControlHResults.E_CLIENT_ALREADY_ATTACHED);
             }
 
             try
@@ -179,7 +179,7 @@ namespace SpeechControl
                 if (!_productProcess.HasExited)
                 {
                     Logging.FSLogWarning(LogSpeechControl.General, "Initialize - already initialized");
-                    Marshal.ThrowExceptionForHR(-2075193339);
+                    Marshal.ThrowExceptionForHR((int)SpeechControlHResults.E_ALREADY_INITIALIZED);
                 }
 
                 Destroy();
@@ -261,7 +261,7 @@ namespace SpeechControl
             {
                 Destroy();
                 Logging.FSLogFatal(LogSpeechControl.General, "ServiceDefinitionsGatherer.Instance singleton is null. Cannot gather anything.");
-                Marshal.ThrowExceptionForHR(-2075193327);
+                Marshal.ThrowExceptionForHR((int)SpeechControlHResults.E_KEYSERVICE_ERROR);
             }
 
             SpeechControlTelemetry.Initialize(productName);
@@ -273,7 +273,7 @@ namespace SpeechControl
             {
                 Destroy();
                 Logging.FSLogFatal(LogSpeechControl.General, "_speechRecognition could not be created.");
-                Marshal.ThrowExceptionForHR(-2075193342);
+                Marshal.ThrowExceptionForHR((int)SpeechControlHResults.E_SPEECH_SERVICE);
             }
 
             lock (_speechConnectionLock)
@@ -281,7 +281,7 @@ namespace SpeechControl
                 if (!_speechRecognition.Initialize(productName, productVersion, productLanguage))
                 {
                     Destroy();
-                    Marshal.ThrowExceptionForHR(-2075193342);
+                    Marshal.ThrowExceptionForHR((int)SpeechControlHResults.E_SPEECH_SERVICE);
                 }
 
                 // init listener
@@ -307,7 +307,7 @@ namespace SpeechControl
             {
                 Destroy();
                 Logging.FSLogFatal(LogSpeechControl.General, "_languageRecognition could not be created.");
-                Marshal.ThrowExceptionForHR(-2075193326);
+                Marshal.ThrowExceptionForHR((int)SpeechControlHResults.E_LANGUAGERECOGNITION_ERROR);
             }
 
             if (_languageRecognition.Initialize(productName, productVersion, productLanguage))
@@ -321,7 +321,7 @@ namespace SpeechControl
             {
                 Destroy();
                 Logging.FSLogFatal(LogSpeechControl.General, "Cannot create a valid recognition object from the definitions provided.");
-                Marshal.ThrowExceptionForHR(-2075193326);
+                Marshal.ThrowExceptionForHR((int)SpeechControlHResults.E_LANGUAGERECOGNITION_ERROR);
             }
 
             _feedback?.Initialize();
@@ -523,29 +523,29 @@ namespace SpeechControl
             IReadOnlyDictionary<string, MicrophoneInfo> microphonesCollection = _mmDevices.GetMicrophones();
             if (microphonesCollection == null || (microphonesCollection != null && microphonesCollection.Count <= 0))
             {
-                Marshal.ThrowExceptionForHR(-2075193332);
+                Marshal.ThrowExceptionForHR((int)SpeechControlHResults.E_MICROPHONE_NOT_FOUND);
             }
 
             if (!_isEnabled)
             {
-                Marshal.ThrowExceptionForHR(-2075193336);
+                Marshal.ThrowExceptionForHR((int)SpeechControlHResults.E_NOT_ENABLED);
             }
 
             if (!Monitor.TryEnter(_speechConnectionLock))
             {
-                Marshal.ThrowExceptionForHR(-2075193331);
+                Marshal.ThrowExceptionForHR((int)SpeechControlHResults.E_CS_FAILED_TO_LOCK);
             }
 
             try
             {
                 if (_sessionStarted)
                 {
-                    Marshal.ThrowExceptionForHR(-2075193333);
+                    Marshal.ThrowExceptionForHR((int)SpeechControlHResults.E_ALREADY_IN_SESSION);
                 }
 
                 if (!_speechRecognition.IsEnabled())
                 {
-                    Marshal.ThrowExceptionForHR(-2075193342);
+                    Marshal.ThrowExceptionForHR((int)SpeechControlHResults.E_SPEECH_SERVICE);
                 }
 
                 _actionHelper = new ActionHelper(_feedback);
@@ -627,7 +627,7 @@ namespace SpeechControl
             if (!_isInitialized)
             {
                 Logging.FSLogError(LogSpeechControl.General, context, "Voice Assistant has failed to intialize or hasn't been initialized");
-                Marshal.ThrowExceptionForHR(-2075193338);
+                Marshal.ThrowExceptionForHR((int)SpeechControlHResults.E_NOT_INITIALIZED);
             }
         }
 
@@ -964,7 +964,7 @@ namespace SpeechControl
                 {
                     _speechControlEventHandler.WakeWordRecognized(recognizedEventArgs);
                 })
-                == -2075193328)
+                == (int)SpeechControlHResults.E_IGNORE_RECOGNIZE)
                 {
                     // so that the recognition will be cancelled except should listen further
                     e.IgnoreRecognize = true;

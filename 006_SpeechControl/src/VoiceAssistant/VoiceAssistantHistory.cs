@@ -85,7 +85,7 @@ namespace VoiceAssistant
         public VoiceAssistantHistory()
         {
             _voiceAssistantHistoryPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "NordaVo\\VoiceAssistant", 
-                2.ToString(), "VoiceAssistantHistory.json");
+                VoiceAssistantVersion.Major.ToString(), "VoiceAssistantHistory.json");
         }
 
 

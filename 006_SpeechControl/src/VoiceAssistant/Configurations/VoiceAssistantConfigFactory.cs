@@ -85,7 +85,7 @@ namespace VoiceAssistant.Configurations
                     if (majorVersion == 2022)
                     {
                         _configPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "NordaVo\\VoiceAssistant", 
-                            2.ToString(), "Config", _majorVersion.ToString());
+                            VoiceAssistantVersion.Major.ToString(), "Config", _majorVersion.ToString());
                     }
                     else
                     {
