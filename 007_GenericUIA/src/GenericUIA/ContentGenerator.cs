@@ -26,14 +26,14 @@ namespace GenericUIA
         private static List<Content> AddCaretAndText(string text, int offsetRelativeToStart)
         {
             List<Content> contents = new();
-            string str1 = text.Substring(0, offsetRelativeToStart);
-            string str2 = text.Substring(offsetRelativeToStart);
+            string textBeforeCaret = text.Substring(0, offsetRelativeToStart);
+            string textAfterCaret = text.Substring(offsetRelativeToStart);
 
-            if (!str1.IsEmpty())
-                contents.Add(CreateTextContent(str1));
+            if (!textBeforeCaret.IsEmpty())
+                contents.Add(CreateTextContent(textBeforeCaret));
 
             contents.Add(CreateCaret());
-            contents.Add(CreateTextContent(str2));
+            contents.Add(CreateTextContent(textAfterCaret));
             return contents;
         }
 

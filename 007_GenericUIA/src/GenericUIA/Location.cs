@@ -73,8 +73,8 @@ namespace GenericUIA
                 throw new Exception("GetFirstClickableDescendant expected 'element' not to be null");
             }
 
-            UIAConditions.UIACondition documentCondition = new UIAConditions.UIACondition(UIAConstants.UIAPropertyID.IsKeyboardFocusable, true);
-            IUIAutomationCondition condition = documentCondition.Value;
+            UIAConditions.UIACondition focusableCondition = new UIAConditions.UIACondition(UIAConstants.UIAPropertyID.IsKeyboardFocusable, true);
+            IUIAutomationCondition condition = focusableCondition.Value;
 
             return element.FindFirstBuildCache(TreeScope.TreeScope_Descendants, condition, this.m_elementNavigator.CacheRequest);
 

@@ -230,25 +230,25 @@ namespace GenericUIA
 			if (treeWalker == null)
 				throw new Exception("FindNextElement Expected treewalker not to be null");
 			
-			IUIAutomationElement copyOfCursor = null;
-			IUIAutomationElement copyOfCursor2 = null;
-			IUIAutomationElement copyOfCursor3 = null;
+			IUIAutomationElement firstChild = null;
+			IUIAutomationElement nextSibling = null;
+			IUIAutomationElement ancestor = null;
 
-			copyOfCursor = treeWalker.GetFirstChildElementBuildCache(startFromElement, m_elementNavigator.CacheRequest);
-			if (copyOfCursor != null)
-				return copyOfCursor;
+			firstChild = treeWalker.GetFirstChildElementBuildCache(startFromElement, m_elementNavigator.CacheRequest);
+			if (firstChild != null)
+				return firstChild;
 
-			copyOfCursor2 = treeWalker.GetNextSiblingElementBuildCache(startFromElement, m_elementNavigator.CacheRequest);
-			if (copyOfCursor2 != null)
-				return copyOfCursor2;
+			nextSibling = treeWalker.GetNextSiblingElementBuildCache(startFromElement, m_elementNavigator.CacheRequest);
+			if (nextSibling != null)
+				return nextSibling;
 
-			copyOfCursor3 = treeWalker.GetParentElementBuildCache(startFromElement, m_elementNavigator.CacheRequest);
-			while (copyOfCursor3 != null)
+			ancestor = treeWalker.GetParentElementBuildCache(startFromElement, m_elementNavigator.CacheRequest);
+			while (ancestor != null)
 			{
-				copyOfCursor2 = treeWalker.GetNextSiblingElementBuildCache(copyOfCursor3, m_elementNavigator.CacheRequest);
-				if (copyOfCursor2 != null)
-					return copyOfCursor2;
-				copyOfCursor3 = treeWalker.GetParentElementBuildCache(copyOfCursor3, m_elementNavigator.CacheRequest);
+				nextSibling = treeWalker.GetNextSiblingElementBuildCache(ancestor, m_elementNavigator.CacheRequest);
+				if (nextSibling != null)
+					return nextSibling;
+				ancestor = treeWalker.GetParentElementBuildCache(ancestor, m_elementNavigator.CacheRequest);
 			}
 			return null;
 		}

@@ -13,11 +13,9 @@ namespace GenericUIA
 			public List<KeyValuePair<WordOffsets, string>> Parse(string text, bool onlyOnWhitespace = false)
 			{
 				m_onlySplitOnWhitespace = onlyOnWhitespace;
-				string str = text;
-				for (int i = 0; i < str.Length; i++)
+				for (int i = 0; i < text.Length; i++)
 				{
-					char c = str[i];
-					m_ch = c;
+					m_ch = text[i];
 					ProcessOneCharacter();
 				}
 
@@ -256,13 +254,13 @@ namespace GenericUIA
 		{
 			get 
 			{
-				var pos = Offset >= m_elementText.Length ? null : m_elementText.Substring(Offset,1);
-				if (string.IsNullOrWhiteSpace(pos))
+				var ch = Offset >= m_elementText.Length ? null : m_elementText.Substring(Offset,1);
+				if (string.IsNullOrWhiteSpace(ch))
 				{
 					m_offsetInUnit = 0;
-					if (IsLineTerminator(pos))
-					    pos = MakeTerminatorSpeakable(pos);
-					return pos ?? string.Empty;
+					if (IsLineTerminator(ch))
+					    ch = MakeTerminatorSpeakable(ch);
+					return ch ?? string.Empty;
 				}
 
 				foreach (var word in m_words)

@@ -32,8 +32,7 @@ namespace GenericUIA
         /// </summary>
         internal static string GetElementText(IUIAutomationElement element, ContainerStatus indicateContainer = ContainerStatus.NoContainer, int nestingLevel = 0)
         {
-            ElementTextBuilder ElementText = new ElementTextBuilder(element, indicateContainer, nestingLevel);
-            return ElementText.ToString();
+            return new ElementTextBuilder(element, indicateContainer, nestingLevel).ToString();
         }
 
         internal class ElementTextBuilder
