@@ -130,7 +130,6 @@ namespace Edge
             m_range.ExpandToEnclosingUnit(UIA.TextUnit.TextUnit_Document);
             m_range.MoveStartToEnd(m_range);
 
-            // Issue 76:
             // For PDF, after performing move start to end, UIA automatically moves end point to the end.
             // For DOM, after performing move start to end, UIA does not automatically move end point to the end.
             m_range.MoveEndpointByUnit(UIA.TextPatternRangeEndpoint.TextPatternRangeEndpoint_Start, UIA.TextUnit.TextUnit_Line, -1);
@@ -262,7 +261,7 @@ namespace Edge
             m_range.MoveStartToEnd(textRange);
             m_range.MoveEndToEnd(textRange);
 
-            // Issue#71337: Eliminate unnecessary ending letter.
+            // Eliminate unnecessary ending letter.
             m_range.MoveEndpointByUnit(UIA.TextPatternRangeEndpoint.TextPatternRangeEndpoint_Start, UIA.TextUnit.TextUnit_Character, -1);
 
             m_range.MoveStartToEnd();

@@ -143,7 +143,7 @@ namespace Edge
             var selectionRange = GetNormalizedRangeForSelection(textUnit);
             selectionRange.Select();
 
-            return CreateSelectorOutput(result, ((IUIAutomationTextRange)diffRange).GetText());
+            return CreateSelectorOutput(result, diffRange.GetText());
         }
 
         private byte[] SelectNext(TextUnit textUnit)
@@ -197,7 +197,7 @@ namespace Edge
             var selectionRange = GetNormalizedRangeForSelection(textUnit);
             selectionRange.Select();
 
-            return CreateSelectorOutput(result, ((IUIAutomationTextRange)diffRange).GetText());
+            return CreateSelectorOutput(result, diffRange.GetText());
         }
 
         private IUIAutomationTextRange3 GetNormalizedRangeForSelection(TextUnit textUnit)
