@@ -117,7 +117,7 @@ namespace DotNetImportExport
                 
                 // 1a) List of all files included in the backup
                 // 1b) SHA256 including hash + length for each file added
-                var m_algo = m_hash ?? throw new System.ObjectDisposedException(nameof(AlnerelArchiveWriter));
+                var hashAlgorithm = m_hash ?? throw new System.ObjectDisposedException(nameof(AlnerelArchiveWriter));
                 var file_hashes = new List< Tuple< String, byte[], long >>();
 
                 // Iterate through all the listed files and create the manifest for verification
@@ -151,7 +151,7 @@ namespace DotNetImportExport
                     archive.CreateEntryFromFile(file, relative_path, CompressionLevel.SmallestSize);
                     using (FileStream file_stream = File.OpenRead(file))
                     {
-                        file_hashes.Add(new Tuple<string, byte[], long>(relative_path, m_algo.ComputeHash(file_stream), file_stream.Length));
+                        file_hashes.Add(new Tuple<string, byte[], long>(relative_path, hashAlgorithm.ComputeHash(file_stream), file_stream.Length));
                     }
                 }
 

@@ -118,8 +118,7 @@ namespace DotNetImportExport
                 try
                 {
                     Logging.FSLogInformation(Logger.General, "Parsing file selection:" + settingsXml);
-                    var list = XDocument.Parse(settingsXml).Descendants("File").Where(file => Utilities.RequiredValue(file.Attribute("selected"), "selected") != "yes" && Utilities.RequiredValue(file.Attribute("selected"), "selected") != "true" && Utilities.RequiredValue(file.Attribute("selected"), "selected") != "1").ToList();
-                    changedSettings = list;
+                    changedSettings = XDocument.Parse(settingsXml).Descendants("File").Where(file => Utilities.RequiredValue(file.Attribute("selected"), "selected") != "yes" && Utilities.RequiredValue(file.Attribute("selected"), "selected") != "true" && Utilities.RequiredValue(file.Attribute("selected"), "selected") != "1").ToList();
                 }
                 catch(Exception ex)
                 {
@@ -446,8 +445,8 @@ namespace DotNetImportExport
                 FileReconcilliationTypeInformation = _reconcillationTypeInfo,
                 Product = GetElement("Application"),
             };
-            var _conflictOption = GetElement("Conflict").ToLower().Trim();
-            reconciler.ReconcileOption = (SettingsReconciler.ReconcilliationType)(_conflictOption == "update" ? 0 : 1);
+            var conflictOption = GetElement("Conflict").ToLower().Trim();
+            reconciler.ReconcileOption = conflictOption == "update" ? SettingsReconciler.ReconcilliationType.UpdateFromArchive : SettingsReconciler.ReconcilliationType.KeepUserSetting;
             reconciler.ProductVersion = GetElement("ApplicationVersion");
             reconciler.Reconcile();
         }

@@ -70,12 +70,12 @@ namespace DotNetImportExport
 
         private FileInfo? GetMatchingFileInArchive(FileInfo file)
         {
-            var strippedFolder = GetMatchingFileNameInArchive(file);
-            if (!File.Exists(strippedFolder))
+            var archiveFileName = GetMatchingFileNameInArchive(file);
+            if (!File.Exists(archiveFileName))
             {
                 return null;
             }
-            return new FileInfo(strippedFolder);
+            return new FileInfo(archiveFileName);
         }
 
         private string GetMatchingFileNameInArchive (FileInfo file)
