@@ -64,18 +64,18 @@ public class BlazeFaceDetector : IFaceDetector {
       var relativeTo = new Size(width, height);
       var face       = new Rectangle(xMin, yMin, xMax - xMin, yMax - yMin);
 
-      var rightEye = new TwoPoints(new ScalablePoint(points[0], relativeTo),
+      var eyes     = new TwoPoints(new ScalablePoint(points[0], relativeTo),
                                    new ScalablePoint(points[1], relativeTo));
 
-      var leftEye  = new ScalablePoint(points[2], relativeTo);
+      var nose     = new ScalablePoint(points[2], relativeTo);
       var mouth    = new ScalablePoint(points[3], relativeTo);
       var earsLine = new TwoPoints(new ScalablePoint(points[4], relativeTo),
                                    new ScalablePoint(points[5], relativeTo));
 
-      var face2 = new FaceWithFeatures(face, rightEye, earsLine,
-                                       mouth, leftEye);
+      var faceWithFeatures = new FaceWithFeatures(face, eyes, earsLine,
+                                                  mouth, nose);
 
-      boxes.Add(face2);
+      boxes.Add(faceWithFeatures);
     }
 
     return boxes;
