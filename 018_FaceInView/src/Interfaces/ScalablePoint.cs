@@ -46,9 +46,9 @@ public class ScalablePoint(Point point, Size size)
     /// <returns>Point of the percentage positions</returns>
     public Point PointPercent()
     {
-        var widthOfSizeIfNotNull = _size.Width == 0 ? -1 : global::Interfaces.MiniMath.CalcPercent(_point.X, _size.Width);
-        var heightOfSizeIfNotNull = _size.Height == 0 ? -1 : global::Interfaces.MiniMath.CalcPercent(_point.Y, _size.Height);
+        var xPercent = _size.Width == 0 ? -1 : global::Interfaces.MiniMath.CalcPercent(_point.X, _size.Width);
+        var yPercent = _size.Height == 0 ? -1 : global::Interfaces.MiniMath.CalcPercent(_point.Y, _size.Height);
 
-        return new Point(widthOfSizeIfNotNull, heightOfSizeIfNotNull);
+        return new Point(xPercent, yPercent);
     }
 }
