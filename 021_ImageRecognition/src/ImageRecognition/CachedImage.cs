@@ -7,7 +7,7 @@ namespace ImageRecognition
     {
         public CachedImageMismatchException()
         {
-            HResult = unchecked((int)0x847F1004);
+            HResult = COMError.E_JAWS_LOCATION_1004;
         }
     }
 
@@ -15,7 +15,7 @@ namespace ImageRecognition
     {
         public NoCachedImageException()
         {
-            HResult = unchecked((int)0x847F1003);
+            HResult = COMError.E_JAWS_LOCATION_1003;
         }
     }
 }

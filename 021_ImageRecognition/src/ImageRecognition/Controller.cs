@@ -166,8 +166,7 @@ namespace ImageRecognition
 
       bool useLegacyTransform = !m_enableAI || serviceOptions.HasOption(Interop.ImageRecognition.PSServiceOptions.PSServiceOptions_Legacy);
       string imageAnalysisUrl = GetAnalyzeImageUrl(useLegacyTransform);
-      Guid guid = Guid.NewGuid();
-      string conversationId = guid.ToString();
+      string conversationId = Guid.NewGuid().ToString();
 
       try
       {
@@ -446,9 +445,9 @@ namespace ImageRecognition
 
       using (Bitmap bitmap = new Bitmap(rect.Width, rect.Height))
       {
-        using (Graphics m = Graphics.FromImage(bitmap))
+        using (Graphics graphics = Graphics.FromImage(bitmap))
         {
-          m.CopyFromScreen(rect.Location, Point.Empty, rect.Size);
+          graphics.CopyFromScreen(rect.Location, Point.Empty, rect.Size);
         }
         AnalyzeBitmapAsync(bitmap, serviceOptions, additionalInfo, prelimQuestion);
       }
