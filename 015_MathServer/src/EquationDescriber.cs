@@ -36,9 +36,9 @@ namespace MathServer
             string[] childrensDescriptions = GetChildrensDescriptions(element);
             if (childrensDescriptions == null)
             {
-                string careForChild = GetPreProcessedDescription(element, descriptionContext);
+                string preprocessedContent = GetPreProcessedDescription(element, descriptionContext);
                 childrensDescriptions = new string[1];
-                if (careForChild != null) childrensDescriptions[0] = careForChild;
+                if (preprocessedContent != null) childrensDescriptions[0] = preprocessedContent;
             }
 
             // Get base description for the element.

@@ -998,7 +998,7 @@ namespace MathServer
             {
                 if (ElementTypeGroups.IsStackRowOrCarries(child))
                 {
-                    var stackRow = (Element)child;
+                    var stackRow = child;
                     foreach (Element cell in stackRow)
                     {
                         cell.data.IsStackNumericColumn = false;

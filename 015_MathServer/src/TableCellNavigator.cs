@@ -220,11 +220,11 @@ namespace MathServer {
     /// </summary>
     /// <returns></returns>
     private int GetCurrentColumnIndexRespectingSpan() {
-      int its = 1;
+      int columnIndex = 1;
       for(int ii = m_column - 1; ii >= 0; ii--) {
-        its += m_table[m_row][ii].data.TableColumnSpan;
+        columnIndex += m_table[m_row][ii].data.TableColumnSpan;
       }
-      return its;
+      return columnIndex;
     }
 
     /// <summary>
