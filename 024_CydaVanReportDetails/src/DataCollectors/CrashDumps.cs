@@ -183,8 +183,8 @@ namespace CydaVan.ReportDetails.DataCollectors
     /// <param name="dumpType">The type of dump we are collecting.</param>
     private void CollectSpecifiedDumps(string baseStorage, string dumpDirectory, string dumpType)
     {
-      var dumpDirectoryInfo = new DirectoryInfo(dumpDirectory).Name;
-      var destinationDirectory = Path.Combine(baseStorage, dumpDirectoryInfo, dumpType);
+      var dumpDirectoryName = new DirectoryInfo(dumpDirectory).Name;
+      var destinationDirectory = Path.Combine(baseStorage, dumpDirectoryName, dumpType);
       Directory.CreateDirectory(destinationDirectory);
       var sourceDirectoryPath = DirectoryHelper.AttachSpecialFolderPath(Environment.SpecialFolder.ApplicationData, Path.Combine(dumpDirectory, dumpType));
       if (!Directory.Exists(sourceDirectoryPath))

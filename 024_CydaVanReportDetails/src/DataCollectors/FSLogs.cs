@@ -78,8 +78,8 @@ namespace CydaVan.ReportDetails.DataCollectors
                     return;
                 }
                 // For Product like ZT, Fusion etc.
-                var productDirInfo = Directory.GetDirectories(sysLogs);
-                foreach (var path in productDirInfo)
+                var productDirectories = Directory.GetDirectories(sysLogs);
+                foreach (var path in productDirectories)
                 {
                     DirectoryInfo di = new DirectoryInfo(path);
                     var currentDirPath = Path.Combine(dirPath, di.Name);

@@ -187,18 +187,18 @@ public class SystemInformation : DataCollector
 
     private double ParseToMegabytes(double value, string unit)
     {
-        int one = 1;
+        int divisor = 1;
         if (unit.Equals("Bytes"))
         {
-            one = 1048576;
+            divisor = 1048576;
         }
 
         if (unit.Equals("Kilobytes"))
         {
-            one = 1024;
+            divisor = 1024;
         }
 
-        return value / one;
+        return value / divisor;
     }
 
     private void WriteInstalledUpdatesInfo(IReport report)
