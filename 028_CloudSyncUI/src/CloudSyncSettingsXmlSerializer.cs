@@ -89,10 +89,10 @@ namespace CloudSyncUI
         {
             var elementName = element.Name.LocalName;
 
-            var culture = element.TryGetAttributedLanguageName();
-            if (culture == null)
+            var name = element.TryGetAttributedLanguageName();
+            if (name == null)
             {
-                culture = element.TryGetAttribute(NameAttributeName) ?? element.Name.LocalName;
+                name = element.TryGetAttribute(NameAttributeName) ?? element.Name.LocalName;
             }
 
             var path = element.TryGetAttribute(PathAttributeName) ?? string.Empty;
@@ -104,7 +104,7 @@ namespace CloudSyncUI
 
             var checkState = ParseNotSelected(element.TryGetAttribute(SelectedAttributeName)) ?? (element.HasElements ? (bool?)null : false);
 
-            var item = new CloudSyncSettingItem(elementName, culture!, path, attributes, checkState);
+            var item = new CloudSyncSettingItem(elementName, name!, path, attributes, checkState);
 
             foreach (var child in element.Elements())
             {

@@ -26,8 +26,7 @@ public class Interop
                     new WindowInteropHelper(window).Owner = parent;
                 }
 
-                FrameworkElement w = (FrameworkElement)window;
-                w.FlowDirection = culture?.TextInfo?.IsRightToLeft == true ? FlowDirection.RightToLeft : FlowDirection.LeftToRight;
+                window.FlowDirection = culture?.TextInfo?.IsRightToLeft == true ? FlowDirection.RightToLeft : FlowDirection.LeftToRight;
 
                 bool? result = window.ShowDialog();
 
