@@ -348,7 +348,6 @@ namespace ImageRecognition
       if (claimed)
       {
         await ProcessMemoryStream(ms, isJpeg, serviceOptions, scriptName, additionalInfo, prelimQuestion);
-        m_requestInProgress = false;
       }
       ms?.Dispose();
     }
