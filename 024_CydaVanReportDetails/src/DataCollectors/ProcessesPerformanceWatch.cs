@@ -43,11 +43,13 @@ namespace CydaVan.ReportDetails.DataCollectors
         public void Initialize()
         {
             var processes = Process.GetProcesses();
+            // Read once for all processes; a failure is logged with each process, as creating its counter fails too.
+            var instanceNames = new System.Lazy<string[]>(() => new PerformanceCounterCategory("Process").GetInstanceNames());
             foreach (var process in processes)
             {
                 try
                 {
-                    var performanceCounter = new PerformanceCounter("Process", "% Processor Time", GetInstanceName(process));
+                    var performanceCounter = new PerformanceCounter("Process", "% Processor Time", GetInstanceName(process, instanceNames.Value));
                     performanceCounter.NextValue();
                     m_processesPerformanceCounters.Add(process.Id, performanceCounter);
                 }
@@ -59,10 +61,9 @@ namespace CydaVan.ReportDetails.DataCollectors
             }
         }
 
-        private static string GetInstanceName(Process process)
+        private static string GetInstanceName(Process process, string[] instanceNames)
         {
-            var category = new PerformanceCounterCategory("Process");
-            foreach (var instanceName in category.GetInstanceNames())
+            foreach (var instanceName in instanceNames)
             {
                 if (!instanceName.StartsWith(process.ProcessName))
                     continue;
