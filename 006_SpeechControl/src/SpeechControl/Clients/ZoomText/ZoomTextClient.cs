@@ -362,7 +362,7 @@ namespace SpeechControl.Clients.ZoomText
                 default:
                     var cmds = new Dictionary<string, ExecuteCmds>
                     {
-                        { "userInterface", ExecuteCmds.ScaleDecreaseUIZoomSetting },
+                        { "userInterface", ExecuteCmds.ShowUserInterface },
                         { "quickAccessBar", ExecuteCmds.ToggleQuickAccessBar },
                         { "aboutDialog", ExecuteCmds.ShowAboutDialog },
                         { "overviewMode", ExecuteCmds.LaunchOverviewMode },
