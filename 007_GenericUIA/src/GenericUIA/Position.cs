@@ -146,6 +146,7 @@ namespace GenericUIA
                     case TextUnit.TextUnit_Word:
                         return ContentGenerator.CreateWelteRenBuffer(m_elementNavigator.Element, m_textPosition.CurrentWord, m_textPosition.OffsetInUnit);
                     case TextUnit.TextUnit_Line:
+                    case TextUnit.TextUnit_Paragraph:
                         return ContentGenerator.CreateWelteRenBuffer(m_elementNavigator.Element, m_textPosition.CurrentLine, m_textPosition.OffsetInUnit);
                 }
 
